@@ -1,0 +1,84 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Map screen for the second city area; it shows or hides unlockable locations on open and can
+/// blink one location button.
+/// </summary>
+public class Map2 : Map
+{
+    private int locName;
+	protected override void SetLocations() {
+	}
+
+	/// <summary>
+	/// Stores a location hash to blink the next time the map is shown; zero means none is pending.
+	/// </summary>
+	public void setFliker(int name) {
+		locName = name;
+	}
+
+	public void flicker(int loc) {
+		StartCoroutine(flicke(loc, 300));
+	}
+
+	/// <summary>
+	/// waitTime 300 gives 300 * 0.01 = 3 passes, each 0.5 s (on 0.25 s, off 0.25 s), so about 1.5 s
+	/// of blinking.
+	/// </summary>
+	private IEnumerator flicke (int loc, int waitTime) {
+		for (int i = 0; i < waitTime * 0.01f; i++) {
+			string nameL = string.Empty;
+			if (Utils.GetHashPositive("LOC27") == loc) {
+				nameL = "LOC27";
+			}
+			if (Utils.GetHashPositive("LOC31") == loc) {
+				nameL = "LOC31";
+			}
+			if (Utils.GetHashPositive("LOC33") == loc) {
+				nameL = "LOC33";
+			}
+			if (Utils.GetHashPositive("LOC35") == loc) {
+				nameL = "LOC35";
+			}
+			if (Utils.GetHashPositive("LOC38") == loc) {
+				nameL = "LOC38";
+			}
+			// If loc matches none of the listed hashes, nameL stays empty and the control lookup
+			// uses an empty name.
+			yield return new WaitForSeconds(0.25f);
+			GetControl<UISpeedButton>(nameL).SetOn();
+			yield return new WaitForSeconds(0.25f);
+			GetControl<UISpeedButton>(nameL).SetOff();
+		}
+		// Clears the pending request so later Show calls do not blink again.
+		locName = 0;
+	}
+
+	public override void Show(bool show, bool attenuate = true) {
+		base.Show(show);
+		if (show) {
+			// Each location is shown only when its unlock variable is set, and is hidden again
+			// otherwise.
+			if (Main.instance.VariablesFind(Utils.GetHashPositive("UNLOCK_LOC31")) == true) {
+				GetControl("LOC31").Show(true); }
+			else { 
+				GetControl("LOC31").Show(false); }
+			if (Main.instance.VariablesFind(Utils.GetHashPositive("UNLOCK_LOC35")) == true) {
+				GetControl("LOC35").Show(true); }
+			else {
+				GetControl("LOC35").Show(false);  }
+			if (Main.instance.VariablesFind(Utils.GetHashPositive("UNLOCK_LOC38")) == true) {
+				GetControl("LOC38").Show(true); }
+			else {
+				GetControl("LOC38").Show(false); }
+		}
+
+		// Runs on hide as well as show, so a pending blink starts whenever Show is called with
+		// locName set.
+		if (locName != 0) {
+			flicker(locName);
+		}
+	}
+}
