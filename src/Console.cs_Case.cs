@@ -235,7 +235,7 @@ public class Case : UIControl
 					Info info = GetControl<Info>("../Info");
 					if (null != info)
 					{
-						List<string> hints = Main.instance.HintsRead();
+						string hints = Main.instance.HintsRead();
 						info.SetText(hints);
 						info.Show(true);
 					}

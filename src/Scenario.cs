@@ -473,7 +473,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	public bool Load(string text)
 	{
 		text = replacePlayScenarioObject(text);
-		text = text.Replace( '@', ' ');
+		text = text.Replace( '@', ' ').Replace('[', ' ').Replace(']', ' ');
 		text = replaceMULTText(text);
 
 		string[] lines = text.Split("\n"[0]);

@@ -96,7 +96,7 @@ public interface SceneInterface
     /// These overloads differ in whether the object is given by name or by int id. The Str variant
     /// returns a string instead of a bool.
     /// </summary>
-    bool ExecuteScenario(Action currentAction, string objectName, string itemName);
+    bool ExecuteScenario(Action currentAction, string objectName, string itemName = null);
 
     string ExecuteScenarioStr(Action currentAction, string objectName, string itemName);
 

@@ -46,11 +46,13 @@ public class SceneObjectActions
 	public Scenarios toVich;
 	public Scenarios defaultScenarios;
 
-	public List<string> attributes;
+	public List<string> attributes = new List<string>();
 	//для Base.Scene.ToObject
 	public List<Base.Scene.Delineation.ToObject> toObjectString;
 	//для Base.Scene.ToAttributes.ToAttributes toAttributeString
 	public List<Base.Scene.Delineation.ToAttributes> toAttributeString;
+	// actions read from XML by Delineation.SetDefault, moved into the lists above on first read
+	public List<Base.Scene.Delineation.SceneObjectActionScenario> scenarioString;
 	/// <summary>
 	/// One cursor is shared by every name in the list, so reading one name moves the position for
 	/// the others.
@@ -60,6 +62,7 @@ public class SceneObjectActions
 
 	public string GetScenarioToObjectString(string name)
 	{
+		MergeScenarioString();
 		if(name == null)
 		{
 			return null;
@@ -110,6 +113,34 @@ public class SceneObjectActions
 		return null;
 	}
 
+	// An entry with a name is a script for that item used on this object (toObjectString); the
+	// others go to the Scenarios field named like their action.
+	void MergeScenarioString()
+	{
+		if (scenarioString == null)
+			return;
+		foreach (var s in scenarioString)
+		{
+			if (!string.IsNullOrEmpty(s.name))
+			{
+				if (toObjectString == null)
+					toObjectString = new List<Base.Scene.Delineation.ToObject>();
+				var toObject = toObjectString.Find(x => x.name == s.name);
+				if (toObject == null)
+					toObjectString.Add(toObject = new Base.Scene.Delineation.ToObject { name = s.name, toAction = new List<string>() });
+				toObject.toAction.Add(s.scenario);
+				continue;
+			}
+			var field = typeof(SceneObjectActions).GetField(s.action.ToString());
+			Scenarios scenarios = (Scenarios)field.GetValue(this);
+			if (scenarios.strings == null)
+				scenarios.strings = new List<string>();
+			scenarios.strings.Add(s.scenario);
+			field.SetValue(this, scenarios);
+		}
+		scenarioString = null;
+	}
+
 	/// <summary>
 	/// Returns the current line and moves to the next only when advance is true; a null or empty
 	/// list yields null.
@@ -131,6 +162,7 @@ public class SceneObjectActions
 	/// </summary>
 	public string GetScenarioString(Action currentAction, bool advance)
 	{
+		MergeScenarioString();
 		switch (currentAction)
 		{
 			case Action.toClick:

@@ -43,7 +43,7 @@ public class SettingsMenu : UIControl
     {
         // The left interface mirrors the active-object setting, so it changes at once when that
         // setting toggles.
-        UIInterface i = Main.ui.InterfaceLeft();
+        InterfeceLeft i = Main.ui.InterfaceLeft();
         {
             i.Show(Main.instance.SettingsGetActiveObject(), false);
         }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using UI;
+using static UI;
 using UnityEngine;
 
 /// <summary>
@@ -66,14 +66,14 @@ public interface UIInterface
 
     void ScrollCaseToEnd();
 
-    void SetFocusedObject(string text, SceneObject sceneObject);
+    void SetFocusedObject(string text, SceneObject sceneObject = null);
 
     void LockFocusedObject(bool locked);
 
     /// <summary>
     /// fadeIn defaults to true.
     /// </summary>
-    float SetFader(int textId, string eventName, bool fadeIn = true);
+    float SetFader(int textId, string eventName = null, bool fadeIn = true);
 
     float GetFaderFadeInTime();
 

@@ -143,7 +143,7 @@ public class UISpeedButton : UIControl {
 		return true;
 	}
 
-	public bool AssignSprites(Sprite[] allSprites, string spriteName, int offSpritesCount, bool loop = false) {
+	public bool AssignSprites(Sprite[] allSprites, string spriteName = null, int offSpritesCount = 0, bool loop = false) {
 		// OFF has frame rate 0 and ON runs at 8 fps. If either ends up without sprites, animations
 		// becomes null and false is returned. Otherwise OFF starts playing.
 		PlayAnimation(null);

@@ -144,7 +144,7 @@ public class Video : UIControl
 
         // Only Russian selects "_RU"; every other language falls back to the "_EN" audio.
         string isRus = "_EN";
-        if (Main.instance.language == Main.Language.Russian) isRus = "_RU";
+        if (Main.instance.language == Main.Lang.RU) isRus = "_RU";
 
         // A language-neutral clip wins over a localized one. For nameFile "intro" this tries
         // Videos/S/intro, then Videos/S/intro_EN (or intro_RU).

@@ -126,7 +126,7 @@ namespace Base.Scene.Delineation
 
             obj.attributes.Add("Unlife");
 
-            XmlActions obj1 = xmlActions;
+            XmlActions obj1 = xmlActions ?? new XmlActions();
 
            
 
@@ -137,17 +137,17 @@ namespace Base.Scene.Delineation
             }
             else
             {
-                DataToActions(obj.attributes, ref obj.defaultScenarios, obj1.defaultScenarios);
+                DataToActions(obj.attributes, ref obj.scenarioString, obj1.defaultScenarios);
             }
 
-            DataToActions(name, ref obj.toObjectString, obj1.toObjectString);
+            DataToActions(name, ref obj.scenarioString, obj1.toObjectString);
         }
 
         /// <summary>
         /// Name matching ignores case; returns true only if at least one action string parsed into
         /// the Action enum, so an entry whose actions all fail still counts as not found.
         /// </summary>
-        private bool DataToActions(string name, ref List<SceneObjectActionScenario> dst, List<SceneObjectActionScenario> src)
+        private bool DataToActions(string name, ref List<SceneObjectActionScenario> dst, List<XmlObjectActions> src)
         {
             bool ifNameIsfind = false;
             foreach (var item in src)
@@ -167,7 +167,7 @@ namespace Base.Scene.Delineation
                     {
                         // Action names are parsed case-insensitively; an unknown name is logged
                         // and skipped and the rest of the entry is still added.
-                        dst.Add(new SceneObjectActionScenario { action = (Action)Enum.Parse(typeof(Action), item1.action, true), scenario = item1.scenario });
+                        dst.Add(new SceneObjectActionScenario { name = item1.item, action = (Action)Enum.Parse(typeof(Action), item1.action, true), scenario = item1.scenario });
                         ifNameIsfind = true;
                     }
                     catch (ArgumentException ex)
@@ -182,7 +182,7 @@ namespace Base.Scene.Delineation
         /// <summary>
         /// Unlike the name overload, the attribute match here is case-sensitive and exact.
         /// </summary>
-        private void DataToActions(List<string> names, ref List<SceneObjectActionScenario> dst, List<SceneObjectActionScenario> src)
+        private void DataToActions(List<string> names, ref List<SceneObjectActionScenario> dst, List<XmlObjectActions> src)
         {
             foreach (var item in src)
             {

@@ -1,0 +1,4 @@
+// Namespace imported by DelineationItem.cs; nothing in it is used.
+namespace Assets.Project.Scripts.Base.Quest
+{
+}
