@@ -74,13 +74,19 @@ public class UI : MonoBehaviour, UIInterface
 		if (null == Main.scene && Interface().gameObject.activeSelf)
 			ApplyInterface();
 
-		List<UIControl> controls = Controls();
-		foreach (UIControl c in controls)
+		foreach (UIControl c in Controls())
 			if (c.IsActive()) c.SceneObjectUpdate();
 
 		pointer = cam.ScreenToWorldPoint(Input.mousePosition);
-		UIControl hit = Trace(Controls(), pointer);
-		// Hover over the scene, before the controls' own hover so that a caption they set stays.
+		Route(Trace(Controls(), pointer));
+		hintFade = Utils.Saturate(hintFade + (hints ? Time.deltaTime : -Time.deltaTime) * 2.0f);
+		UpdateCursor();
+	}
+
+	// Posts this frame's pointer events; hit is the control under the pointer.
+	void Route(UIControl hit)
+	{
+		// Hover over the scene first, so that a caption set by a control's own hover stays.
 		if (!focusLocked) {
 			SceneObject so = null;
 			if (null == hit && null != Main.scene && !Main.scene.IsPlayScenario())
@@ -113,18 +119,24 @@ public class UI : MonoBehaviour, UIInterface
 		}
 		if (Input.GetMouseButtonDown(1) && !Post(UIEvents.rightMouseDown, hit, pointer))
 			RightClickGame();
+	}
 
-		hintFade = Utils.Saturate(hintFade + (hints ? Time.deltaTime : -Time.deltaTime) * 2.0f);
-
+	// The cursor follows the pointer: the hovered control's cursor, else the custom one, else the first; the item in
+	// hand shows its own sprite.
+	void UpdateCursor()
+	{
 		cursor.gameObject.SetActive(showCursor);
 		cursor.transform.position = new Vector3(pointer.x, pointer.y, cursor.transform.position.z);
-		Cursor2 c2 = FindCursor(null != hovered && !string.IsNullOrEmpty(hovered.cursorName) ? hovered.cursorName : customCursor);
-		if (null == c2 && cursors.Length > 0) c2 = cursors[0];
-		if (null != c2 && c2.sprites.Length > 0)
-			cursor.sprite = c2.sprites[(int)(Main.instance.TimeSinceAppStart() * c2.frameRate) % c2.sprites.Length];
+		Cursor2 c = FindCursor(null != hovered && !string.IsNullOrEmpty(hovered.cursorName) ? hovered.cursorName : customCursor);
+		if (null == c && cursors.Length > 0) c = cursors[0];
+		if (null != c && c.sprites.Length > 0)
+			cursor.sprite = c.sprites[(int)(Main.instance.TimeSinceAppStart() * c.frameRate) % c.sprites.Length];
 		if (null != inHand)
 			foreach (Sprite s in Case().GetItemSprites())
-				if (s.name.StartsWith(inHand + "_")) { cursor.sprite = s; break; }
+				if (s.name.StartsWith(inHand + "_")) {
+					cursor.sprite = s;
+					break;
+				}
 	}
 
 	void OnGUI()
