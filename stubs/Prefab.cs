@@ -1,4 +1,4 @@
-// Not a Unity type: reads the stand-in's text prefab format (see the contract) into an asset GameObject tree, which is
+// Not a Unity type: reads the stand-in's text prefab format (described in README.md) into an asset GameObject tree, which is
 // outside the scene until Instantiate copies it. Field values are set after the whole tree is built, so `&path`
 // references can point anywhere in it; `@path` loads an asset through Resources.
 using System;
