@@ -70,8 +70,9 @@ public static class Host
 			break;
 		case "wait": Wait(a.Length > 1 ? float.Parse(a[1]) : 1f); break;
 		case "print": output.Write(Screenshot()); break;
+		case "example": if (a.Length < 2 || !Examples.Run(a[1], output)) output.WriteLine("examples: Benchmark03, VertexShakeB"); break;
 		case "quit": return false;
-		default: output.WriteLine("commands: click x y, rclick x y, press x y, release x y, move x y, key K, wait s, print, quit"); break;
+		default: output.WriteLine("commands: click x y, rclick x y, press x y, release x y, move x y, key K, wait s, print, example N, quit"); break;
 		}
 		return !Engine.QuitRequested;
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // Hint icon of a scene object: one icon object per cursor index, the one for the object's
-// current cursorIndex is shown.
+// current cursorIndex is shown, as opaque as the UI's hint fade (up while ShowHints is hovered).
 public class HintIcon : MonoBehaviour
 {
 	public GameObject[] go;
@@ -13,5 +13,11 @@ public class HintIcon : MonoBehaviour
 		{
 			go[i].SetActive(i == index);
 		}
+	}
+
+	void Update()
+	{
+		foreach (GameObject g in go)
+			g.GetComponent<SpriteRenderer>().color = new Color(1.0f, 1.0f, 1.0f, Main.ui.GetHintFade());
 	}
 }

@@ -1834,15 +1834,15 @@ public class Main : MonoBehaviour
 	}
 
 	/// <summary>
-	/// This copies the chosen slot's save and screenshot over the autosave, slot 0. File.Copy
-	/// throws if the slot's PNG is missing.
+	/// This copies the chosen slot's save and screenshot (if it has one) over the autosave, slot 0.
 	/// </summary>
 	public void ReplaceAutoWithNewSlot(int slotToLoad) {
 		if (slotToLoad != 0) {
 			File.Delete (Application.persistentDataPath + "/shot0.png");
 			File.Delete (Application.persistentDataPath + "/states.xml");
 	
-			File.Copy (Application.persistentDataPath + "/shot" + slotToLoad + ".png", Application.persistentDataPath+"/shot0.png");
+			if (File.Exists (Application.persistentDataPath + "/shot" + slotToLoad + ".png"))
+				File.Copy (Application.persistentDataPath + "/shot" + slotToLoad + ".png", Application.persistentDataPath+"/shot0.png");
 			File.Copy (Application.persistentDataPath +  "/" + StatesGetFileName(slotToLoad) + ".xml" , Application.persistentDataPath+"/states.xml");
 
 		}

@@ -155,8 +155,8 @@ public class MainMenu : UIControl
 				Application.Quit();
 				break;
 			case "LoadGame":
-				GetControl<SaveLoadMenu>("../SaveLoadMenu").SetLoadMode();
-				GetControl("../SaveLoadMenu").Show(true, true);
+				GetControl<SaveLoadMenu>("SaveLoadMenu").SetLoadMode();
+				GetControl("SaveLoadMenu").Show(true, true);
 				break;
 			default:
 				break;

@@ -256,6 +256,8 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 				|| Utils.GetHashPositive("ifninhand") == commands[commandNumber].subject
 				|| Utils.GetHashPositive("ifvalue") == commands[commandNumber].subject
 				|| Utils.GetHashPositive("ifnvalue") == commands[commandNumber].subject
+				|| Utils.GetHashPositive("ifskin") == commands[commandNumber].subject
+				|| Utils.GetHashPositive("ifnskin") == commands[commandNumber].subject
 			)
 			{
 				ifLevel++; 
@@ -1765,7 +1767,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 		{	
 			Main.instance.StatesToggleObject(locationName, command.firstParameter, false);
 		}
-		if(command.firstParameter == Utils.GetHashPositive("petka") && !Main.scene.FindController("petka"))
+		else if(command.firstParameter == Utils.GetHashPositive("petka") && !Main.scene.FindController("petka"))
 		{	
 			Main.instance.StatesToggleObject(locationName, command.firstParameter, true);
 			Main.instance.StatesToggleObject(locationName, Utils.GetHashPositive("Petka"), false);
@@ -1775,7 +1777,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 		{
 			Main.instance.StatesToggleObject(locationName, command.firstParameter, false);
 		}
-		if(command.firstParameter == Utils.GetHashPositive("vasly") && !Main.scene.FindController("vasly"))
+		else if(command.firstParameter == Utils.GetHashPositive("vasly") && !Main.scene.FindController("vasly"))
 		{	
 			Main.instance.StatesToggleObject(locationName, command.firstParameter, true);
 			Main.instance.StatesToggleObject(locationName, Utils.GetHashPositive("Vich"), false);
@@ -2336,6 +2338,8 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 		{
 			var text = Main.strings.GetString(command.secondParameter);
 		}
+		// The subtitle is set first: without a clip the speaker times the line by its length.
+		Main.subtitles.Set(command.firstParameter, command.secondParameter);
 		// These locations pass a different mode value to the speaker: 1 for the first pair and 2
 		// for the other.
 		if (Main.scene.GetLocationName() == "Location11" || Main.scene.GetLocationName() == "Location27")
@@ -2392,6 +2396,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 			var text = Main.strings.GetString(command.secondParameter);
 		}
 
+		Main.subtitles.Set(command.firstParameter, command.secondParameter);
 		if (Main.scene.GetLocationName() == "Location11" || Main.scene.GetLocationName() == "Location27")
         {
 			command.listenTime = speakCompleteTime + Main.speak.Set(command.firstParameter, command.secondParameter, 1, command.thirdParameter, command.fourthParameter);

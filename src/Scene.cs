@@ -1743,12 +1743,6 @@ public class Scene : MonoBehaviour, SceneInterface
             {
                 return true;
             }
-            // Calling itself with "petka" again only ends because the global scenario runs first;
-            // with no match it would recurse.
-            if (ExecuteScenario(currentAction, "petka", itemName))
-            {
-                return true;
-            }
         }
         if (objectName == "vasly" && playScenario == null)
         {
@@ -1756,18 +1750,10 @@ public class Scene : MonoBehaviour, SceneInterface
             {
                 return true;
             }
-            if (ExecuteScenario(currentAction, "vasly", itemName))
-            {
-                return true;
-            }
         }
         if (objectName == "anka" && playScenario == null)
         {
             if (ExecuteScenario(currentAction, "ankaGlobal", itemName))
-            {
-                return true;
-            }
-            if (ExecuteScenario(currentAction, "anka", itemName))
             {
                 return true;
             }
@@ -1857,11 +1843,6 @@ public class Scene : MonoBehaviour, SceneInterface
             {
                 return petkaScenario;
             }
-            petkaScenario = ExecuteScenarioStr(currentAction, "petka", itemName);
-            if (petkaScenario != null)
-            {
-                return petkaScenario;
-            }
         }
         if (objectName == "vasly" && playScenario == null)
         {
@@ -1870,20 +1851,10 @@ public class Scene : MonoBehaviour, SceneInterface
             {
                 return vaslyScenario;
             }
-            vaslyScenario = ExecuteScenarioStr(currentAction, "vasly", itemName);
-            if (vaslyScenario != null)
-            {
-                return vaslyScenario;
-            }
         }
         if (objectName == "anka" && playScenario == null)
         {
             string ankaScenario = ExecuteScenarioStr(currentAction, "ankaGlobal", itemName);
-            if (ankaScenario != null)
-            {
-                return ankaScenario;
-            }
-            ankaScenario = ExecuteScenarioStr(currentAction, "anka", itemName);
             if (ankaScenario != null)
             {
                 return ankaScenario;
@@ -1972,10 +1943,6 @@ public class Scene : MonoBehaviour, SceneInterface
             {
                 return true;
             }
-            if (ExecuteScenario(currentAction, Utils.GetHashPositive("petka"), itemName))
-            {
-                return true;
-            }
         }
         if (objectName == Utils.GetHashPositive("vasly") && playScenario == null)
         {
@@ -1983,18 +1950,10 @@ public class Scene : MonoBehaviour, SceneInterface
             {
                 return true;
             }
-            if (ExecuteScenario(currentAction, Utils.GetHashPositive("vasly"), itemName))
-            {
-                return true;
-            }
         }
         if (objectName == Utils.GetHashPositive("anka") && playScenario == null)
         {
             if (ExecuteScenario(currentAction, Utils.GetHashPositive("ankaGlobal"), itemName))
-            {
-                return true;
-            }
-            if (ExecuteScenario(currentAction, Utils.GetHashPositive("anka"), itemName))
             {
                 return true;
             }

@@ -254,11 +254,12 @@ public class SettingsMenu : UIControl
 
             case "QuitGame":
                 // Order matters: unload first, then write slot 0 (autosave), then silence the
-                // music.
+                // music. The main menu is shown anew, so Continue follows the new autosave.
                 Main.instance.UnloadGame();
                 Main.instance.StatesSave(0);
                 Main.instance.MusicSet(Utils.GetHashPositive("NULL"));
                 Show(false);
+                GetControl("../").Show(true, false);
                 GetControl("../MAIN").Show(true);
                 return true;
 
@@ -280,6 +281,10 @@ public class SettingsMenu : UIControl
                 }
                 return true;
 
+
+            case "SexVolumeSlider":
+                Main.instance.SettingsSetSexVolumeSlider(reciever.GetComponent<UISlider>().GetValue());
+                return true;
 
             case "EfxVolumeSlider":
             {

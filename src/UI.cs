@@ -53,10 +53,13 @@ public class UI : MonoBehaviour, UIInterface
 		return null;
 	}
 
+	// Controls start with their texts in the current language (the language logos of the main menu and credits).
 	public void Initialize()
 	{
-		foreach (UIControl c in Controls())
+		foreach (UIControl c in Controls()) {
 			c.SceneObjectInitialize();
+			c.UpdateText();
+		}
 	}
 
 	public Interfece Interface() { return Find<Interfece>(); }

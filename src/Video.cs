@@ -98,6 +98,13 @@ public class Video : UIControl
     }
 
 
+    // A click skips the video to what follows its end (the skip button's call).
+    public override bool OnTapHandler(UIControl reciever, string path, Vector2 pointerPosition)
+    {
+        click();
+        return true;
+    }
+
     public override bool OnUIEvent(string eventName)
     {
         switch (eventName)

@@ -40,6 +40,9 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Engine.Reset();
+		// An earlier test's boot left Main's static links to its destroyed singletons; a new process has none.
+		foreach (System.Reflection.FieldInfo f in typeof(Main).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+			if (!f.IsLiteral) f.SetValue(null, null);
 		System.Console.SetError(Errors);
 	}
 
