@@ -39,11 +39,16 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		Reset();
+		System.Console.SetError(Errors);
+	}
+
+	// An empty scene, as in a new process: an earlier boot left Main's static links to its destroyed singletons.
+	protected static void Reset()
+	{
 		Engine.Reset();
-		// An earlier test's boot left Main's static links to its destroyed singletons; a new process has none.
 		foreach (System.Reflection.FieldInfo f in typeof(Main).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
 			if (!f.IsLiteral) f.SetValue(null, null);
-		System.Console.SetError(Errors);
 	}
 
 	protected void Boot()

@@ -40,9 +40,7 @@ public class MenuTests : GameTest
 	// A new run of the program on the same save folder.
 	void Restart()
 	{
-		Engine.Reset();
-		foreach (FieldInfo f in typeof(Main).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-			if (!f.IsLiteral) f.SetValue(null, null);
+		Reset();
 		BootToMenu();
 	}
 
