@@ -403,7 +403,13 @@ public class UI : MonoBehaviour, UIInterface
 	}
 
 	public void ShowIntroMenu() { Find<IntroMenu>().Show(true); }
-	public void ShowMainMenu() { Find<MainMenu>().Show(true); }
+	// With its buttons, which the game hid when it started (the scenario's way back to the menu).
+	public void ShowMainMenu()
+	{
+		MainMenu menu = Find<MainMenu>();
+		menu.Show(true);
+		menu.GetControl("MAIN").Show(true);
+	}
 
 	public void AnimationHints(bool show) { hints = show; }
 	public bool IsHints() { return hints; }

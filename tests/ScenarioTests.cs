@@ -191,8 +191,8 @@ public class ScenarioTests : PlayTest
 		Play("mainMenu", 1);
 		Assert.Null(Main.scene);
 		Assert.Contains("MainMenu", Run("print"));
-		Assert.True(Main.instance.CanContinueGame());
-		Main.instance.ContinueGame();
+		Assert.Contains("ContinueGame", Run("print"));
+		Run("click 640 410", "wait 3");
 		Assert.Equal("Location02", Main.scene.GetLocationName());
 		Play("unloadScene", 1);
 		Assert.Null(Main.scene);
