@@ -469,7 +469,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 
 	/// <summary>
 	/// Preprocessing order matters. playScenarioObject lines are expanded into their object's
-	/// script first, '@' then becomes a token separator, and only then are MULT lines expanded.
+	/// script first, '@', '[' and ']' then become token separators, and only then are MULT lines expanded.
 	/// That way, MULT lines that come from an expanded object are also expanded.
 	/// </summary>
 	public bool Load(string text)

@@ -9,7 +9,6 @@ namespace UnityEngine
 		public static string persistentDataPath { get { Directory.CreateDirectory(Engine.PersistentDataPath); return Engine.PersistentDataPath; } }
 		public static string streamingAssetsPath { get { return Engine.StreamingAssetsPath; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static bool isMobilePlatform { get { return false; } }
 		public static void Quit() { Engine.QuitRequested = true; }
 	}
 

@@ -12,7 +12,7 @@ namespace UnityEngine
 	{
 		Texture2D m_Texture;
 		Rect m_Rect;
-		Vector2 m_Pivot;
+		Vector2 m_Pivot;	// in pixels from the rect's bottom-left
 		float m_PixelsPerUnit;
 
 		Sprite() { }
@@ -32,8 +32,6 @@ namespace UnityEngine
 		public Texture2D texture { get { return m_Texture; } }
 		public Rect rect { get { return m_Rect; } }
 		public Rect textureRect { get { return m_Rect; } }
-		public Vector2 pivot { get { return m_Pivot; } }	// in pixels from the rect's bottom-left
-		public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
 
 		// Local (world-unit) bounds of the quad: the pivot sits at the origin.
 		public Bounds bounds
@@ -296,7 +294,6 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 
 		public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
-		public Vector4 GetVector(string name) { Vector4 v; m_Vectors.TryGetValue(name, out v); return v; }
 	}
 
 	public sealed class Shader : Object

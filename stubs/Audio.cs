@@ -58,7 +58,6 @@ namespace UnityEngine
 		[SerializeField] float m_Volume = 1f;
 		[SerializeField] float m_Pitch = 1f;
 		[SerializeField] bool Loop;
-		[SerializeField] bool Mute;
 		PlayClock m_Clock;
 
 		public AudioClip clip
@@ -75,9 +74,7 @@ namespace UnityEngine
 		public AudioMixerGroup outputAudioMixerGroup { get { return OutputAudioMixerGroup; } set { OutputAudioMixerGroup = value; } }
 		public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public bool loop { get { return Loop; } set { Loop = value; } }
-		public bool mute { get { return Mute; } set { Mute = value; } }
 
 		float Length { get { return m_audioClip != null ? m_audioClip.length : 0f; } }
 
@@ -93,9 +90,6 @@ namespace UnityEngine
 
 		public void Stop() { m_Clock.Stop(); }
 		public void Pause() { m_Clock.Pause(Length, Loop, m_Pitch); }
-
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 
 		public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
 		{

@@ -6,14 +6,11 @@ namespace UnityEngine
 	{
 		[SerializeField] float m_OrthographicSize = 5f;
 		[SerializeField] bool m_Orthographic = true;
-		[SerializeField] Color m_BackGroundColor;
 
 		public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 		public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-		public Color backgroundColor { get { return m_BackGroundColor; } set { m_BackGroundColor = value; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 
 		// The first enabled camera on an active object tagged "MainCamera", else the first enabled camera.
 		public static Camera main

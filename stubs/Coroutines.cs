@@ -20,7 +20,6 @@ namespace UnityEngine
 	{
 		internal bool done = true;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 	}
 
 	public abstract class CustomYieldInstruction : IEnumerator

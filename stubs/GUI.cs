@@ -19,8 +19,6 @@ namespace UnityEngine
 		}
 
 		public static Color color { get; set; } = Color.white;
-		public static Color contentColor { get; set; } = Color.white;
-		public static int depth { get; set; }
 
 		public static void Label(Rect position, string text) { Drawn.Add("Label: " + text); }
 		public static void Label(Rect position, GUIContent content) { Label(position, content.text); }
@@ -30,10 +28,6 @@ namespace UnityEngine
 		public static void Box(Rect position, string text) { Drawn.Add("Box: " + text); }
 		public static void Box(Rect position, GUIContent content) { Box(position, content.text); }
 		public static void Box(Rect position, GUIContent content, GUIStyle style) { Box(position, content.text); }
-
-		// No pointer is routed to IMGUI here, so a button is never clicked.
-		public static bool Button(Rect position, string text) { Drawn.Add("Button: " + text); return false; }
-		public static bool Button(Rect position, GUIContent content) { return Button(position, content.text); }
 
 		public static void DrawTexture(Rect position, Texture image) { Drawn.Add("DrawTexture: " + Name(image)); }
 		public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { DrawTexture(position, image); }

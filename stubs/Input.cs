@@ -12,7 +12,6 @@ namespace UnityEngine
 		static HashSet<KeyCode> nextDown = new HashSet<KeyCode>(), nextUp = new HashSet<KeyCode>(), laterUp = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get { return mouse; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 		public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }

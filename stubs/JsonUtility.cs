@@ -1,12 +1,8 @@
 // Stand-in for Unity's JsonUtility: public and [SerializeField] fields of [Serializable] classes/structs, arrays and
-// lists (no properties, no dictionaries), read with System.Text.Json's JsonDocument, written with Utf8JsonWriter.
+// lists (no properties, no dictionaries), read with System.Text.Json's JsonDocument (no writing).
 using System;
 using System.Collections;
-using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -27,17 +23,6 @@ namespace UnityEngine
 		{
 			using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true }))
 				ReadFields(doc.RootElement, objectToOverwrite);
-		}
-
-		public static string ToJson(object obj) { return ToJson(obj, false); }
-
-		public static string ToJson(object obj, bool prettyPrint)
-		{
-			if (obj == null) return "";
-			MemoryStream ms = new MemoryStream();
-			using (Utf8JsonWriter w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-				WriteObject(w, obj, 0);
-			return Encoding.UTF8.GetString(ms.ToArray());
 		}
 
 		static void ReadFields(JsonElement e, object obj)
@@ -74,37 +59,6 @@ namespace UnityEngine
 			object obj = old ?? Ser.Create(t);
 			ReadFields(v, obj);
 			return obj;
-		}
-
-		static void WriteObject(Utf8JsonWriter w, object obj, int depth)
-		{
-			w.WriteStartObject();
-			foreach (FieldInfo f in Ser.Fields(obj.GetType())) {
-				w.WritePropertyName(f.Name);
-				Write(w, f.GetValue(obj), f.FieldType, depth);
-			}
-			w.WriteEndObject();
-		}
-
-		static void Write(Utf8JsonWriter w, object v, Type t, int depth)
-		{
-			if (typeof(Object).IsAssignableFrom(t)) {
-				w.WriteStartObject();
-				w.WriteNumber("instanceID", v == null ? 0 : RuntimeHelpers.GetHashCode(v));
-				w.WriteEndObject();
-			} else if (t == typeof(string)) w.WriteStringValue((string)v ?? "");
-			else if (t == typeof(bool)) w.WriteBooleanValue((bool)v);
-			else if (t.IsEnum) w.WriteNumberValue(Convert.ToInt64(v));
-			else if (t == typeof(float)) w.WriteNumberValue((float)v);
-			else if (t == typeof(double)) w.WriteNumberValue((double)v);
-			else if (t.IsPrimitive) w.WriteNumberValue(Convert.ToInt64(v));
-			else if (t.IsArray || Ser.IsList(t)) {
-				Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-				w.WriteStartArray();
-				if (v != null) foreach (object x in (IList)v) Write(w, x, et, depth);
-				w.WriteEndArray();
-			} else if (depth < 7) WriteObject(w, v ?? Ser.Create(t), depth + 1);
-			else w.WriteNullValue();
 		}
 	}
 }

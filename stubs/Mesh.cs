@@ -1,4 +1,4 @@
-// Stand-in for Unity's Mesh: keeps vertices, triangles, uv and colors (arrays are copied in and out, as in Unity).
+// Stand-in for Unity's Mesh: keeps vertices, triangles and uv (arrays are copied in and out, as in Unity).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,14 +8,12 @@ namespace UnityEngine
 		Vector3[] m_Vertices = new Vector3[0];
 		int[] m_Triangles = new int[0];
 		Vector2[] m_Uv = new Vector2[0];
-		Color[] m_Colors = new Color[0];
 
 		public Mesh() { }
 
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
 		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = (Vector2[])value.Clone(); } }
-		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])value.Clone(); } }
 		public Bounds bounds { get; set; }
 
 		public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
@@ -27,7 +25,6 @@ namespace UnityEngine
 			m_Vertices = new Vector3[0];
 			m_Triangles = new int[0];
 			m_Uv = new Vector2[0];
-			m_Colors = new Color[0];
 			bounds = new Bounds();
 		}
 

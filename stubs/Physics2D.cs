@@ -8,12 +8,6 @@ namespace UnityEngine
 {
 	public class Physics2D
 	{
-		public static Collider2D OverlapPoint(Vector2 point)
-		{
-			Collider2D[] hits = OverlapPointAll(point);
-			return hits.Length > 0 ? hits[0] : null;
-		}
-
 		// Active, enabled colliders containing the point, in order of increasing z (nearest the camera first).
 		public static Collider2D[] OverlapPointAll(Vector2 point)
 		{
@@ -146,8 +140,6 @@ namespace UnityEngine
 			paths[index] = (Vector2[])points.Clone();
 			m_Paths = paths;
 		}
-
-		public int GetTotalPointCount() { return Paths.Sum(p => p.Length); }
 
 		// Even-odd rule over all paths, so paths inside others are holes.
 		internal override bool ContainsLocal(Vector2 p)

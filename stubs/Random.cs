@@ -1,11 +1,9 @@
-// Stand-in for Unity's Random: a seedable generator (fixed default seed, so runs repeat; InitState reseeds).
+// Stand-in for Unity's Random: a generator with a fixed seed, so runs repeat.
 namespace UnityEngine
 {
 	public sealed class Random
 	{
 		static System.Random rng = new System.Random(12345);
-
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 
 		// In [0, 1], both ends included.
 		public static float value { get { return rng.Next(0x1000001) / (float)0x1000000; } }

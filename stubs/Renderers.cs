@@ -71,8 +71,6 @@ namespace UnityEngine
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
-		public bool flipX { get { return m_FlipX; } set { m_FlipX = value; } }
-		public bool flipY { get { return m_FlipY; } set { m_FlipY = value; } }
 
 		internal override IEnumerable<Vector3> LocalPoints()
 		{

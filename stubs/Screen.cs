@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static bool fullScreen { get; set; }
 		public static int sleepTimeout { get; set; }
 		public static Resolution currentResolution { get { return new Resolution { width = w, height = h, refreshRate = 60 }; } }
-		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
@@ -36,7 +35,6 @@ namespace UnityEngine
 		public int width { get; set; }
 		public int height { get; set; }
 		public int refreshRate { get; set; }
-		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
 	// The display is the screen.
@@ -55,10 +53,8 @@ namespace UnityEngine
 
 	public sealed class QualitySettings
 	{
-		static int level;
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-		public static int GetQualityLevel() { return level; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 
 	public sealed class SystemInfo

@@ -1,6 +1,6 @@
 // Stand-in for Steamworks.NET and its SteamManager: the Steam client is not here, so SteamManager.Initialized is false
 // (tests may set it). The calls record what they are given in public static fields a test can read, and return plain
-// values (set/store succeed; persona "Player", build 0, language from CurrentGameLanguage).
+// values (set/store succeed; persona "Player", build 0, language "english").
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,14 +13,14 @@ namespace Steamworks
 {
 	public static class SteamFriends
 	{
-		public static string PersonaName = "Player";
+		const string PersonaName = "Player";
 
 		public static string GetPersonaName() { return PersonaName; }
 	}
 
 	public static class SteamApps
 	{
-		public static string CurrentGameLanguage = "english";
+		const string CurrentGameLanguage = "english";
 
 		public static int GetAppBuildId() { return 0; }
 		public static string GetCurrentGameLanguage() { return CurrentGameLanguage; }

@@ -20,7 +20,6 @@ namespace UnityEngine.Video
 	{
 		[SerializeField] VideoClip m_VideoClip;
 		PlayClock m_Clock;
-		bool m_Prepared;
 
 		public VideoClip clip
 		{
@@ -28,16 +27,12 @@ namespace UnityEngine.Video
 			set
 			{
 				if (value != m_VideoClip)
-				{
 					m_Clock.Stop();
-					m_Prepared = false;
-				}
 				m_VideoClip = value;
 			}
 		}
 
 		public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.Direct;
-		public bool isPrepared { get { return m_Prepared; } }
 
 		double Length { get { return m_VideoClip != null ? m_VideoClip.length : 0; } }
 
@@ -49,19 +44,18 @@ namespace UnityEngine.Video
 			set { m_Clock.Seek(value, Length, false, 1f); }
 		}
 
-		public void Prepare() { m_Prepared = m_VideoClip != null; }
+		public void Prepare() { }
 
 		public void Play()
 		{
 			if (m_VideoClip == null)
 				return;
-			m_Prepared = true;
 			if (!isPlaying)
 				m_Clock.Play();
 		}
 
 		public void Pause() { m_Clock.Pause(Length, false, 1f); }
-		public void Stop() { m_Clock.Stop(); m_Prepared = false; }
+		public void Stop() { m_Clock.Stop(); }
 
 		public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
 		public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
