@@ -37,14 +37,7 @@ namespace UnityEngine
 		// With no normalizedTime, playing the current state again does not restart it.
 		public void Play(string stateName, int layer, float normalizedTime = float.NegativeInfinity)
 		{
-			Sync();
-			if (float.IsNegativeInfinity(normalizedTime))
-			{
-				if (stateName == m_State)
-					return;
-				normalizedTime = 0f;
-			}
-			Enter(stateName, normalizedTime * ClipLength(stateName));
+			PlayInFixedTime(stateName, layer, float.IsNegativeInfinity(normalizedTime) ? normalizedTime : normalizedTime * ClipLength(stateName));
 		}
 
 		public void PlayInFixedTime(string stateName) { PlayInFixedTime(stateName, -1, float.NegativeInfinity); }
