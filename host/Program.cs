@@ -3,6 +3,7 @@
 // runs frames and drives the pointer and the keys from typed lines (see README.md).
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -10,8 +11,9 @@ public static class Host
 {
 	public const float Frame = 1f / 30f;
 
-	// The boot scene: a camera with MainCamera, and "main" with Main and its child Music.
-	public static void Boot(string resources, string saves)
+	// The boot scene: a camera with MainCamera, and "main" with Main and its child Music; the mobile scene's Main has
+	// mobileMode set in its inspector.
+	public static void Boot(string resources, string saves, bool mobile = false)
 	{
 		Engine.ResourcesPath = resources;
 		Engine.PersistentDataPath = saves;
@@ -24,7 +26,8 @@ public static class Host
 		camera.AddComponent<MainCamera>();
 		GameObject main = new GameObject("main");
 		main.SetActive(false);
-		main.AddComponent<global::Main>();
+		global::Main game = main.AddComponent<global::Main>();
+		typeof(global::Main).GetField("mobileMode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(game, mobile);
 		GameObject music = new GameObject("Music");
 		music.transform.SetParent(main.transform);
 		music.AddComponent<Music>().musicAudioSource = music.AddComponent<AudioSource>();
@@ -104,11 +107,19 @@ public static class Host
 			Print(t.GetChild(i), depth + 1, sb);
 	}
 
-	public static void Main(string[] args)
+	// The command line: [--mobile] [Resources folder] [save folder].
+	public static void Start(string[] args)
 	{
+		bool mobile = Array.IndexOf(args, "--mobile") >= 0;
+		args = Array.FindAll(args, a => a != "--mobile");
 		string resources = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "../../../../Resources");
 		string saves = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "saves");
-		Boot(Path.GetFullPath(resources), Path.GetFullPath(saves));
+		Boot(Path.GetFullPath(resources), Path.GetFullPath(saves), mobile);
+	}
+
+	public static void Main(string[] args)
+	{
+		Start(args);
 		string line;
 		while ((line = System.Console.ReadLine()) != null && Execute(line, System.Console.Out)) {}
 	}

@@ -509,12 +509,13 @@ public class Main : MonoBehaviour
 
 	public void HintsClose(int id)
 	{
-		// This closes every string index from first to last for the id. If first is negative the
-		// error is logged but the loop still runs over that range.
+		// This closes every string index from first to last for the id; an unknown id is only logged.
 		int first = strings.GetFirstStringIndex(id);
 		int last = strings.GetLastStringIndex(id);
-		if (first < 0)
+		if (first < 0) {
 			Debug.LogError("Main-Hints::HintsClose: id not found");
+			return;
+		}
 		// закрываем все хинты, которые идут подряд
 		for (int i = first; i <= last; ++i)
 			CloseHint(i);
@@ -1653,8 +1654,9 @@ public class Main : MonoBehaviour
 
 	public void NewGame()
 	{
-		// A new game writes the empty state to slot 0 before achievements are registered, so the
-		// saved file has no achievement list.
+		// A new game drops the last location's end scenario, and writes the empty state to slot 0
+		// before achievements are registered, so the saved file has no achievement list.
+		storedEndScenario = null;
 		StatesInvalidate();
 		StatesValidate();
 		DeleteStoredScreenshot(0);

@@ -126,7 +126,12 @@ public class MainMenu : UIControl
 				GetControl("MAIN").Show(false, false);
 				// A new game starts straight away only when no saved scene exists; otherwise
 				// sureMenu asks for confirmation first.
-				if (null == Main.instance.StatesFindCurrentSceneName())
+				// On mobile ControlMenu asks for the controls first and does the rest.
+				if (null == Main.instance.StatesFindCurrentSceneName() && Main.isMobile)
+				{
+					GetControl("ControlMenu").Show(true, true);
+				}
+				else if (null == Main.instance.StatesFindCurrentSceneName())
 				{
 					GetControl("../MainMenu").Show(false, false);
 					Main.instance.SettingsSetInterface(UIInterfaceType.kiddy);

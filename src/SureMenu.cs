@@ -18,6 +18,12 @@ public class SureMenu : UIControl
                 return true;
 
             case "Yes":
+                if (Main.isMobile)
+                {
+                    Show(false, false);
+                    GetControl("../ControlMenu").Show(true, true);
+                    return true;
+                }
                 GetControl("../").Show(false, false);
                 Show(false, false);
                 // A new game always resets the interface to kiddy and saves that before the intro

@@ -55,8 +55,8 @@ public class ThingObject : SceneObject
 			return bottomPos;
 		}
 
-		// Bottom-center of the sprite in its local space: the bounds center minus half the height.
-		// For example, center (0,1) and size (2,4) give (0,-1).
+		// Bottom-center of the sprite: the bounds center minus half the height (center (0,1) and
+		// size (2,4) give (0,-1)), turned from the object's space into the world.
 		bottomPos.x = sprite.bounds.center.x;
 		bottomPos.y = sprite.bounds.center.y;
 		
@@ -64,6 +64,7 @@ public class ThingObject : SceneObject
 		Vector2 mySize = sprite.bounds.size;
 
 		bottomPos.y -= (mySize.y / 2);
+		bottomPos = transform.TransformPoint(bottomPos);
 
 		return bottomPos;
 	}

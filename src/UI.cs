@@ -120,8 +120,12 @@ public class UI : MonoBehaviour, UIInterface
 			if (!Post(UIEvents.tap, p, pointer))
 				TapGame(pointer);
 		}
-		if (Input.GetMouseButtonDown(1) && !Post(UIEvents.rightMouseDown, hit, pointer))
-			RightClickGame();
+		// A right click with the Case open is the Case's own (it closes it or puts back the item in hand).
+		if (Input.GetMouseButtonDown(1)) {
+			bool caseOpen = Case().GetVisible();
+			if (!Post(UIEvents.rightMouseDown, hit, pointer) && !caseOpen)
+				RightClickGame();
+		}
 	}
 
 	// The cursor follows the pointer: the hovered control's cursor, else the custom one, else the first; the item in

@@ -63,6 +63,7 @@ public class Video : UIControl
         else
         {
             Main.ui.SetShowCursor(true);
+            skip.gameObject.SetActive(true);
             videoPlayer = GetComponent<UnityEngine.Video.VideoPlayer>();
             audioPlayer = GetComponent<AudioSource>();
         }

@@ -259,7 +259,10 @@ namespace UnityEngine
 
 	public sealed class AudioClip : Object
 	{
-		int m_Samples, m_Frequency = 44100;
+		int m_Samples;
+		internal int m_Frequency = 44100, m_Channels = 1;
+		// The WAV's samples, channels interleaved (null when its format isn't read).
+		internal float[] m_Data;
 
 		AudioClip() { }
 
@@ -269,6 +272,7 @@ namespace UnityEngine
 			c.name = name;
 			c.m_Samples = lengthSamples;
 			c.m_Frequency = frequency;
+			c.m_Channels = channels;
 			return c;
 		}
 

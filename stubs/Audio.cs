@@ -1,5 +1,8 @@
 // Stand-in for Unity's AudioSource, FFTWindow and AudioMixerGroup: no sound; playback is a clock on Time.time, so
-// isPlaying stays true for the clip's length (for ever when looping) and time advances (times pitch).
+// isPlaying stays true for the clip's length (for ever when looping) and time advances (times pitch). The spectrum
+// has only its lowest bin: the magnitude of the DFT's bin 0 (the mean, rectangular window) of the clip's own samples
+// in the channel, over twice as many samples as bins around the play position; the other bins stay 0. A mixer group
+// is a plain named asset (a `.mixer` file under Resources).
 using UnityEngine.Audio;
 
 namespace UnityEngine
@@ -94,6 +97,15 @@ namespace UnityEngine
 		public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
 		{
 			System.Array.Clear(samples, 0, samples.Length);
+			if (!isPlaying || m_audioClip.m_Data == null || samples.Length == 0)
+				return;
+			float[] data = m_audioClip.m_Data;
+			int channels = m_audioClip.m_Channels, n = 2 * samples.Length;
+			int first = (int)(time * m_audioClip.m_Frequency) - n / 2;
+			double sum = 0;
+			for (int i = System.Math.Max(0, first); i < first + n && i * channels < data.Length; i++)
+				sum += data[i * channels + System.Math.Min(channel, channels - 1)];
+			samples[0] = (float)System.Math.Abs(sum / n);
 		}
 
 		void OnEnable()

@@ -2,7 +2,8 @@
 // the kind of asset chosen by extension: .prefab (PrefabReader), .txt/.xml/.json/.bytes/.csv (TextAsset),
 // .png/.jpg (Texture2D of the file's size with blank pixels, plus its Sprites: the whole image, or the named rects of a
 // `<file>.sprites` sidecar with `name x y w h` lines), .wav (AudioClip), .mp4/.webm/.mov (VideoClip; seconds in a
-// `<file>.length` sidecar, else 1), .controller (RuntimeAnimatorController; `clipName seconds` lines). Cached per path.
+// `<file>.length` sidecar, else 1), .controller (RuntimeAnimatorController; `clipName seconds` lines), .mixer
+// (AudioMixerGroup named after the file; its content is not read). Cached per path.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,7 +14,7 @@ namespace UnityEngine
 {
 	public sealed class Resources
 	{
-		static readonly string[] s_Extensions = { ".prefab", ".txt", ".xml", ".json", ".bytes", ".csv", ".png", ".jpg", ".wav", ".mp4", ".webm", ".mov", ".controller" };
+		static readonly string[] s_Extensions = { ".prefab", ".txt", ".xml", ".json", ".bytes", ".csv", ".png", ".jpg", ".wav", ".mp4", ".webm", ".mov", ".controller", ".mixer" };
 		static Dictionary<string, List<Object>> s_Files = new Dictionary<string, List<Object>>();
 		static Dictionary<string, List<Object>> s_Paths = new Dictionary<string, List<Object>>(StringComparer.OrdinalIgnoreCase);
 
@@ -160,6 +161,9 @@ namespace UnityEngine
 					controller.m_AnimationClips = clips.ToArray();
 					assets.Add(controller);
 					break;
+				case ".mixer":
+					assets.Add(new Audio.AudioMixerGroup { name = name });
+					break;
 			}
 			return assets;
 		}
@@ -202,10 +206,12 @@ namespace UnityEngine
 			}
 		}
 
-		// RIFF chunks: "fmt " gives channels, rate and block size; "data" gives the sample count.
+		// RIFF chunks: "fmt " gives channels, rate, block size and bits; "data" gives the sample count and, for 8 and
+		// 16 bit PCM, the samples (-1..1, channels interleaved).
 		static AudioClip LoadWav(string file, string name)
 		{
-			int channels = 1, frequency = 44100, blockAlign = 2, samples = 0;
+			int channels = 1, frequency = 44100, blockAlign = 2, bits = 16, samples = 0;
+			float[] data = null;
 			using (BinaryReader r = new BinaryReader(File.OpenRead(file)))
 			{
 				Stream s = r.BaseStream;
@@ -222,16 +228,25 @@ namespace UnityEngine
 						frequency = r.ReadInt32();
 						r.ReadInt32();
 						blockAlign = Math.Max(1, (int)r.ReadUInt16());
+						bits = r.ReadUInt16();
 					}
 					else if (id == "data")
 					{
 						samples = (int)(Math.Min(size, s.Length - s.Position) / blockAlign);
+						if (bits == 8 || bits == 16)
+						{
+							data = new float[samples * channels];
+							for (int i = 0; i < data.Length; i++)
+								data[i] = bits == 8 ? (r.ReadByte() - 128) / 128f : r.ReadInt16() / 32768f;
+						}
 						break;
 					}
 					s.Position = next;
 				}
 			}
-			return AudioClip.Create(name, samples, channels, frequency, false);
+			AudioClip clip = AudioClip.Create(name, samples, channels, frequency, false);
+			clip.m_Data = data;
+			return clip;
 		}
 
 		static IEnumerable<string[]> Lines(string file)

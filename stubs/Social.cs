@@ -1,5 +1,5 @@
 // Stand-in for Unity's Social API: there is no platform service here, so sign-in and progress reports answer false
-// and the achievements UI does nothing.
+// and the achievements UI is only a line in the log.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -17,7 +17,7 @@ namespace UnityEngine
 				callback(false);
 		}
 
-		public static void ShowAchievementsUI() { }
+		public static void ShowAchievementsUI() { Debug.Log("Social: achievements UI"); }
 
 		class LocalUser : ILocalUser
 		{

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Audio;
 using Xunit;
 
 // Starts a new game as the player does, then goes to Location12 (tests/data: music, effects, heroes and animated
@@ -74,7 +73,6 @@ public class AudioTests : Location12Test
 	{
 		Enter();
 		Speak speak = Object.FindObjectOfType<Speak>();
-		speak.EchoMax = new AudioMixerGroup { name = "EchoMax" };
 		Main.scene.PlayScenario("turn petka F\nwaitSpeak petka 1001");
 		Run("wait 0.3");
 		Assert.Contains("Label: Petka: Hello, Vasily Ivanovich!", Drawn());
@@ -82,7 +80,9 @@ public class AudioTests : Location12Test
 		Assert.Equal("1001", voice.clip.name);
 		Assert.True(voice.isPlaying);
 		Assert.Equal("EchoMax", voice.outputAudioMixerGroup.name);
-		Assert.True(GameObject.Find("petka/model").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("S_F"));
+		// 1001 is loud: the talking frames (S_F1, S_F2) run; the silent CUT_LIPS keeps its frame (AnimationTests).
+		AnimatorStateInfo state = GameObject.Find("petka/model").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+		Assert.True(state.IsName("S_F1") || state.IsName("S_F2"));
 		// A click skips the line.
 		Run("click 100 300", "wait 0.1");
 		Assert.DoesNotContain("Label:", Drawn());

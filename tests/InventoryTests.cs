@@ -68,8 +68,13 @@ public class InventoryTests : ItemTest
 		Play("blockCase 0");
 		Run("click 1180 166", "wait 1");
 		Assert.False(Main.ui.Case().Visible);
-		// The first right click puts back the cut key, the second opens the case; Disketa opens the settings.
-		Run("rclick 640 400", "rclick 640 400", "click 1072 166", "wait 1");
+		// The first right click puts back the cut key, the second opens the case, the third closes it; Disketa opens
+		// the settings.
+		Run("rclick 640 400", "rclick 640 400", "wait 1");
+		Assert.True(Main.ui.Case().Visible);
+		Run("rclick 640 400", "wait 1");
+		Assert.False(Main.ui.Case().Visible);
+		Run("rclick 640 400", "click 1072 166", "wait 1");
 		Assert.False(Main.ui.Case().Visible);
 		Assert.True(Main.ui.Case().GetControl("../MainMenu/SettingsMenu").GetVisible());
 		Assert.Equal("", Errors.ToString());
@@ -111,6 +116,9 @@ public class InventoryTests : ItemTest
 		Assert.Contains("gui Label: No more hints.", Run("click 964 166", "wait 1", "print"));
 		Assert.Contains("<unsignedInt>3</unsignedInt>", File.ReadAllText(Path.Combine(Saves, "states.xml")));
 		Assert.Equal("", Errors.ToString());
+		// A key that is no hint is only logged.
+		Play("closeHint NOT_A_HINT");
+		Assert.Equal("Error: Main-Hints::HintsClose: id not found", Errors.ToString().Trim());
 	}
 
 	[Fact]

@@ -247,8 +247,9 @@ public class LocationTests : PlayTest
 		Play("changeZ table 50\nsortTo box table");
 		Assert.Equal(3950, table.sortingOrder);
 		Assert.Equal(3950, box.sortingOrder);
+		// Without a bottomPosition the box's bottom is its sprite's in the world (y -3.5): in front of vasly.
 		Play("sortTo box 0");
-		Assert.NotEqual(3950, box.sortingOrder);
+		Assert.Equal(650, box.sortingOrder);
 		Assert.Equal("", Errors.ToString());
 	}
 

@@ -1,12 +1,11 @@
 using System.IO;
-using System.Reflection;
 using System.Xml.Serialization;
 using UnityEngine;
 using Xunit;
 
 // The front end as a player clicks through it from the start: boot, main menu, video, fader, settings, credits and
-// the small menus (points: /work/coord/ui-points.md; LoadGame (640,180); ControlMenu Classic (496,360), Back
-// (640,108); videoPanel Skip (1108,58); RateUs NoThanks (640,252)).
+// the small menus (points: LoadGame (640,180); ControlMenu Classic (496,360), Back (640,108); videoPanel Skip
+// (1108,58); RateUs ImReadyNow (640,396), Later (640,324), NoThanks (640,252)).
 public class MenuTests : GameTest
 {
 	static bool Shown(string path) { return null != GameObject.Find("/ui/" + path); }
@@ -31,6 +30,13 @@ public class MenuTests : GameTest
 		Run("click 640 360");
 	}
 
+	// The same with the host's option for the mobile scene.
+	void BootMobileToMenu()
+	{
+		Host.Start(new[] { "--mobile", Resources, Saves });
+		Run("click 640 360");
+	}
+
 	// From the main menu with no save: New game, the intro skipped, Location01 entered.
 	void NewGame()
 	{
@@ -42,11 +48,6 @@ public class MenuTests : GameTest
 	{
 		Reset();
 		BootToMenu();
-	}
-
-	static void SetMobile()
-	{
-		typeof(Main).GetField("mobileMode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Main.instance, true);
 	}
 
 	[Fact]
@@ -121,7 +122,7 @@ public class MenuTests : GameTest
 		BootToMenu();
 		Run("click 640 468");
 		Assert.False(Shown("MainMenu"));
-		Assert.True(Shown("Video"));
+		Assert.True(Shown("Video/skip"));
 		Assert.Contains("<interfaceType>1</interfaceType>", File.ReadAllText(SaveFile("settings.xml")));
 		Run("wait 3.1");
 		Assert.Contains("Text \"Loading...\"", Run("print"));
@@ -179,6 +180,22 @@ public class MenuTests : GameTest
 		Assert.True(Shown("MainMenu/SettingsMenu/ContinueGameDisabled"));
 		Assert.True(Shown("MainMenu/SettingsMenu/SaveGameDisabled"));
 		Assert.False(Shown("MainMenu/SettingsMenu/SaveGame"));
+		// Sign-in (on the Social stand-in, which answers false) swaps in the achievements list and the log-out.
+		TextWriter stdout = System.Console.Out;
+		StringWriter log = new StringWriter();
+		System.Console.SetOut(log);
+		try {
+			Run("click 424 252", "click 424 180");
+		} finally {
+			System.Console.SetOut(stdout);
+		}
+		Assert.Contains("Authenticate: False", log.ToString());
+		Assert.Contains("Social: achievements UI", log.ToString());
+		Assert.False(Shown("MainMenu/SettingsMenu/GooglePlayIn"));
+		Run("click 424 252");
+		Assert.True(Shown("MainMenu/SettingsMenu/GooglePlayIn"));
+		Assert.True(Shown("MainMenu/SettingsMenu/GooglePlayAch"));
+		Assert.False(Shown("MainMenu/SettingsMenu/GooglePlayAchActiv"));
 		// the defaults: volume 1, music and effects 0.5, voices 1 (sex 0)
 		float[] defaults = { 1, 0.5f, 1, 0.5f };
 		string[] sliders = { "X/VolumeSlider", "X1/MusicVolumeSlider", "X2/SexVolumeSlider", "X3/EfxVolumeSlider" };
@@ -233,6 +250,10 @@ public class MenuTests : GameTest
 		Assert.True(Shown("MainMenu/MAIN"));
 		Assert.Contains("<sceneName>Location01</sceneName>", File.ReadAllText(SaveFile("states.xml")));
 		Assert.True(Shown("MainMenu/MAIN/ContinueGame"));
+		// A new game after it runs no end script of the game left.
+		Run("click 640 468", "click 554 324", "click 640 360", "wait 1.5");
+		Assert.Equal("Location01", Main.instance.GetCurrentLocationName());
+		Assert.False(Main.instance.VariablesFind(Id("L01_LEFT")));
 		Assert.Equal("", Errors.ToString());
 	}
 
@@ -279,6 +300,9 @@ public class MenuTests : GameTest
 		string slots = Run("print");
 		Assert.Contains("Slot1 \"2. 2024/01/02 03:04:05\"", slots);
 		Assert.Contains("Slot3 \"4. Empty\"", slots);
+		// An empty slot takes the tap and does nothing: the main menu's Quit lies under "5. Empty".
+		Assert.True(Host.Execute("click 640 252", TextWriter.Null));
+		Assert.True(Shown("MainMenu/SaveLoadMenu"));
 		Run("click 640 468", "wait 1");
 		Assert.False(Shown("MainMenu"));
 		Assert.Equal("Location01", Main.instance.GetCurrentLocationName());
@@ -426,21 +450,19 @@ public class MenuTests : GameTest
 		Assert.DoesNotContain("No more hints.", Run("wait 0.1", "print"));
 	}
 
-	// Mobile: the control scheme is chosen and saved, the intro panel plays until its Skip is tapped, then a new game.
+	// Mobile: New game asks for the control scheme, which is saved; the intro panel plays until its Skip is tapped,
+	// then a new game. With a save, New game asks first and its Yes goes the same way.
 	[Fact]
 	public void ControlMenuSavesTheSchemeAndTheVideoPanelStartsANewGame()
 	{
-		BootToMenu();
-		SetMobile();
-		MainMenu menu = GameObject.Find("/ui/MainMenu").GetComponent<MainMenu>();
-		menu.GetControl("MAIN").Show(false, false);
-		menu.GetControl("ControlMenu").Show(true);
+		BootMobileToMenu();
+		Run("click 640 468");
+		Assert.True(Shown("MainMenu/ControlMenu"));
+		Assert.False(Shown("Video"));
 		Run("click 640 108");
 		Assert.True(Shown("MainMenu/MAIN"));
 		Assert.False(Shown("MainMenu/ControlMenu"));
-		menu.GetControl("MAIN").Show(false, false);
-		menu.GetControl("ControlMenu").Show(true);
-		Run("click 496 360", "wait 1");
+		Run("click 640 468", "click 496 360", "wait 1");
 		Assert.Contains("<interfaceType>0</interfaceType>", File.ReadAllText(SaveFile("settings.xml")));
 		Assert.False(Shown("MainMenu"));
 		Assert.True(Shown("videoPanel"));
@@ -451,17 +473,25 @@ public class MenuTests : GameTest
 		Assert.False(Shown("videoPanel"));
 		Assert.Equal("Location01", Main.instance.GetCurrentLocationName());
 		Assert.True(File.Exists(SaveFile("states.xml")));
+		Run("rclick 640 600", "click 1072 166", "click 424 396", "wait 0.1", "click 640 468", "click 554 324");
+		Assert.True(Shown("MainMenu/ControlMenu"));
+		Assert.False(Shown("Video"));
 		Assert.Equal("", Errors.ToString());
 	}
 
+	// Mobile: Continue offers RateUs; Later only hides it, so it comes back on the next Continue; No thanks ends it.
 	[Fact]
 	public void RateUsShowsOnContinueOnMobileUntilAnswered()
 	{
 		WriteSave("states.xml");
-		BootToMenu();
-		SetMobile();
+		BootMobileToMenu();
 		Run("click 640 410", "wait 1.5");
 		Assert.Equal("Location01", Main.instance.GetCurrentLocationName());
+		Assert.True(Shown("RateUs"));
+		Run("click 640 324");
+		Assert.False(Shown("RateUs"));
+		Assert.Equal(0, PlayerPrefs.GetInt("Rate"));
+		Run("rclick 640 600", "click 1072 166", "click 424 396", "wait 0.1", "click 640 410", "wait 1.5");
 		Assert.True(Shown("RateUs"));
 		Run("click 640 252");
 		Assert.False(Shown("RateUs"));
