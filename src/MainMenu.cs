@@ -126,13 +126,14 @@ public class MainMenu : UIControl
 				GetControl("MAIN").Show(false, false);
 				// A new game starts straight away only when no saved scene exists; otherwise
 				// sureMenu asks for confirmation first.
-				// On mobile ControlMenu asks for the controls first and does the rest.
-				if (null == Main.instance.StatesFindCurrentSceneName() && Main.isMobile)
+				if (null == Main.instance.StatesFindCurrentSceneName())
 				{
-					GetControl("ControlMenu").Show(true, true);
-				}
-				else if (null == Main.instance.StatesFindCurrentSceneName())
-				{
+					// On mobile ControlMenu asks for the controls first and does the rest.
+					if (Main.isMobile)
+					{
+						GetControl("ControlMenu").Show(true, true);
+						break;
+					}
 					GetControl("../MainMenu").Show(false, false);
 					Main.instance.SettingsSetInterface(UIInterfaceType.kiddy);
 					Main.instance.SettingsSave();

@@ -100,11 +100,11 @@ namespace UnityEngine
 			if (!isPlaying || m_audioClip.m_Data == null || samples.Length == 0)
 				return;
 			float[] data = m_audioClip.m_Data;
-			int channels = m_audioClip.m_Channels, n = 2 * samples.Length;
+			int channels = m_audioClip.m_Channels, c = System.Math.Min(channel, channels - 1), n = 2 * samples.Length;
 			int first = (int)(time * m_audioClip.m_Frequency) - n / 2;
 			double sum = 0;
 			for (int i = System.Math.Max(0, first); i < first + n && i * channels < data.Length; i++)
-				sum += data[i * channels + System.Math.Min(channel, channels - 1)];
+				sum += data[i * channels + c];
 			samples[0] = (float)System.Math.Abs(sum / n);
 		}
 
