@@ -23,8 +23,7 @@ public class AchievementPanel : MonoBehaviour {
         yield return new WaitForSeconds(1.5f);
 
         procentInt = procAchievement;
-        // Parts are looked up by name across all active objects in the scene, not only under this
-        // panel.
+        // Parts are looked up by name among the active objects of this panel, itself included.
         text = GetObjectByName<Text>("Text");
         if (text != null) {
             text.text = textAchievement;
@@ -99,12 +98,13 @@ public class AchievementPanel : MonoBehaviour {
         Destroy(gameObject);
     }
     /// <summary>
-    /// Returns null when no active object has that name or it lacks the component.
+    /// Returns null when no active object of the panel has that name or it lacks the component.
     /// </summary>
-    public static T GetObjectByName<T>(string name) {
-        GameObject obj = GameObject.Find(name);
-        if (null != obj) {
-            return obj.GetComponent<T>();
+    public T GetObjectByName<T>(string name) {
+        foreach (Transform obj in GetComponentsInChildren<Transform>()) {
+            if (name == obj.name) {
+                return obj.GetComponent<T>();
+            }
         }
         return default(T);
     }

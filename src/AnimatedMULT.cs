@@ -383,8 +383,8 @@ public class AnimatedMULT : SceneObject {
 		float animTime = 0f;
 		// Duration covers the inclusive range, e.g. frames 1..16 at 8 fps gives 2 s.
 		animTime = (float)(frameEnd - frameStart + 1) / frameRate;
-		// Without frame-rate playback the first frame is applied and playback stops immediately.
-		if(noFrameRate) StopAnimation(1);
+		// Without frame-rate playback the start frame is applied and playback stops immediately.
+		if(noFrameRate) StopAnimation(inFrameStart);
 
 		return animTime;
 	}

@@ -60,7 +60,7 @@ public class Audio : MonoBehaviour, AudioInterface {
 	public void ApplyVolume() {
         AudioSource audio = music.GetComponent<AudioSource>();
         if (null == audio) {
-            audio = gameObject.AddComponent<AudioSource>();
+            audio = music.AddComponent<AudioSource>();
         }
 
         // Sets the volume on music's source at 80% of the setting, so 1.0 gives 0.8.

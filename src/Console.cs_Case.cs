@@ -27,7 +27,7 @@ public class Case : UIControl
 	/// </summary>
 	public void ScrollItemsToEnd()
 	{
-		int itemsCount = Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count;
+		int itemsCount = Main.scene != null ? Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count : 0;
 
 		scrollOffset = (int)(((float)itemsCount) / numItems);
 		if ((itemsCount % numItems) == 0)
@@ -103,11 +103,11 @@ public class Case : UIControl
 		GetControl<UISpeedButton>("Hint").Show(hintIsVisible, false);
 
 		// Dead map
-		bool deadMap = Main.scene.GetCurrentMap() == MapPart.MapNone;
+		bool deadMap = !mapIsVisible;
 		GetControl<UIControl>("MapGray").gameObject.SetActive(deadMap);
 
 		// Constraint
-		float scrollEdge = (float)Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count / (float)numItems;
+		float scrollEdge = (float)(Main.scene != null ? Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count : 0) / (float)numItems;
 		// If the inventory shrank while closed, the offset may point past the last page; it is
 		// pulled back to the last one.
 		if (scrollOffset >= scrollEdge)
@@ -189,7 +189,7 @@ public class Case : UIControl
 	public void ScrollRight()
 	{
 		// Constraint
-		float scrollEdge = (float)Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count / (float)numItems;
+		float scrollEdge = (float)(Main.scene != null ? Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count : 0) / (float)numItems;
 		if (scrollOffset + 1 >= scrollEdge)
 			return;
 

@@ -316,11 +316,11 @@ public class ControllerObject : SceneObject
 
 
 
-        // Counts clips whose names contain "S_F". The plain clip is included in the count, which
-        // speachLipsing relies on.
+        // Counts clips whose names contain "S_F", but not the S_FL and S_FR ones. The plain clip is
+        // included in the count, which speachLipsing relies on.
         foreach (AnimationClip clip in animationController.runtimeAnimatorController.animationClips)
             {
-                if (clip.name.IndexOf("S_F") >= 0) { countSF++; }
+                if (clip.name.IndexOf("S_F") >= 0 && clip.name.IndexOf("S_FL") < 0 && clip.name.IndexOf("S_FR") < 0) { countSF++; }
                 
             }
         SetNormalAnimation();
@@ -594,8 +594,8 @@ public class ControllerObject : SceneObject
 
         if (path == null || path.Count <= 1)
         {
-            path = null;
             Stop(false);
+            path = null;
             return 0;
         }
 

@@ -1815,6 +1815,8 @@ public class Main : MonoBehaviour
 		scaledTexture.Apply();
 		
 		screenshotBytes = scaledTexture.EncodeToPNG();
+		Destroy(texture);
+		Destroy(scaledTexture);
 
 		if (null != uiControlToShow)
 			uiControlToShow.Show(true, true);

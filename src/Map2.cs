@@ -75,9 +75,8 @@ public class Map2 : Map
 				GetControl("LOC38").Show(false); }
 		}
 
-		// Runs on hide as well as show, so a pending blink starts whenever Show is called with
-		// locName set.
-		if (locName != 0) {
+		// A pending blink starts when the map is shown.
+		if (show && locName != 0) {
 			flicker(locName);
 		}
 	}

@@ -659,6 +659,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 		if (animatedGameObject == null)
 		{
 			Debug.LogErrorFormat("MULT {0} object not found", param);
+			return string.Empty;
 		}
 
 		string text = string.Empty;		
@@ -695,6 +696,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 		if (animatedGameObject == null)
 		{
 			Debug.LogErrorFormat("MULT {0} object not found", param);
+			return string.Empty;
 		}
 		
 		string text = string.Empty;
@@ -1267,6 +1269,8 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 				{
 					executeDelegate = new ExecuteCommandDelegate (this.WaitVideo);
 					listenDelegate = new ListenCommandDelegate (this.ListenVideo);
+					completeDelegate = new CompleteCommandDelegate (this.CompleteWaitVideo);
+					skipCommandDelegate = new SkipCommandDelegate (this.SkipVideo);
 				}
 				break;
 

@@ -110,8 +110,8 @@ public class Scene : MonoBehaviour, SceneInterface
         for (int j = 0; j < pc.pathCount; ++j)
         {
             Shape shape = new Shape();
-            // The slot is stored before the empty-path check, so an empty path leaves a Shape with
-            // a null path in the array.
+            // The slot is stored before the empty-path check; an empty path's Shape is overwritten
+            // by the next one, and the array is cut to the filled slots after the loop.
             shapes[shapesCount] = shape;
 
             shape.sceneObject = sceneObject;
@@ -217,6 +217,7 @@ public class Scene : MonoBehaviour, SceneInterface
 
             ++shapesCount;
         }
+        Array.Resize(ref shapes, shapesCount);
 
 
         int verticesCount = 0;
@@ -316,7 +317,8 @@ public class Scene : MonoBehaviour, SceneInterface
             }
         }
 
-        // A new material is made on each call.
+        // A new material is made on each call; the previous one is released.
+        Destroy(renderer.material);
         renderer.material = new Material(Shader.Find("Sprites/Default"));
         renderer.material.mainTexture = texture;
         filter.mesh.vertices = vertices;
@@ -877,7 +879,7 @@ public class Scene : MonoBehaviour, SceneInterface
 
     /// <summary>
     /// Parses "name=order,name=order" into hash keys; a bad pair or duplicate name logs the error
-    /// and leaves sortObj unset.
+    /// and leaves sortObj empty.
     /// </summary>
     private void readZOrder()
     {
@@ -890,6 +892,7 @@ public class Scene : MonoBehaviour, SceneInterface
         catch (Exception e)
         {
             Debug.LogError(e.Message + " " + e.ToString());
+            sortObj = new Dictionary<int, int>();
         }
     }
 

@@ -577,19 +577,19 @@ public class SceneMap : MonoBehaviour
         //если найнтренвал однай из диагоналей то , смотрим, если соседние занята то тоже false
         if (x + 1 == currX && y + 1 == currY)
         {
-            return (mapGrid[currX + 1, currY] == cell.EMPTY || mapGrid[currX, currY + 1] == cell.EMPTY);
+            return (mapGrid[currX - 1, currY] == cell.EMPTY || mapGrid[currX, currY - 1] == cell.EMPTY);
         }
         else if (x - 1 == currX && y + 1 == currY)
-        {
-            return (mapGrid[currX - 1, currY] == cell.EMPTY || mapGrid[currX, currY + 1] == cell.EMPTY);
-        }
-        else if (x + 1 == currX && y + 1 == currY)
         {
             return (mapGrid[currX + 1, currY] == cell.EMPTY || mapGrid[currX, currY - 1] == cell.EMPTY);
         }
-        else if (x - 1 == currX && y + 1 == currY)
+        else if (x + 1 == currX && y - 1 == currY)
         {
-            return (mapGrid[currX - 1, currY] == cell.EMPTY || mapGrid[currX, currY - 1] == cell.EMPTY);
+            return (mapGrid[currX - 1, currY] == cell.EMPTY || mapGrid[currX, currY + 1] == cell.EMPTY);
+        }
+        else if (x - 1 == currX && y - 1 == currY)
+        {
+            return (mapGrid[currX + 1, currY] == cell.EMPTY || mapGrid[currX, currY + 1] == cell.EMPTY);
         }
 
         return true;

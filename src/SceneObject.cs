@@ -212,6 +212,10 @@ public abstract class SceneObject : MonoBehaviour
             return;
         }
             
+        if (null != filter)
+        {
+            Destroy(filter);
+        }
         filter = SpriteToMesh(sp.sprite);
         
         CreatePolygon2DColliderPoints();

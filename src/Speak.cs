@@ -36,7 +36,7 @@ public class Speak : MonoBehaviour, SpeakInterface {
         if (Main.instance.Paused()) {
             return;
         }
-        if (audioSource.clip != null) {
+        if (audioSource && audioSource.clip != null) {
             // Only the lowest frequency bin, times 100, serves as the level. GetSpectrumData needs
             // a power-of-two length.
             float[] data = new float[256];
@@ -80,7 +80,7 @@ public class Speak : MonoBehaviour, SpeakInterface {
 
         // Waits for both the clip to stop and the expected duration to pass, which also times
         // lines with no audio.
-        if (isSpeaking && !audioSource.isPlaying && Main.instance.TimeSinceAppStart() >= timeStarted + duration) {
+        if (isSpeaking && (!audioSource || !audioSource.isPlaying) && Main.instance.TimeSinceAppStart() >= timeStarted + duration) {
             current = null;
             objectMULT = null;
 
@@ -92,8 +92,8 @@ public class Speak : MonoBehaviour, SpeakInterface {
         isSpeaking = false;
         if (audioSource) {
             audioSource.Stop();
+            audioSource.clip = null;
         }
-        audioSource.clip = null;
 
         Resources.UnloadUnusedAssets();
     }
@@ -117,7 +117,7 @@ public class Speak : MonoBehaviour, SpeakInterface {
             UnityEngine.Debug.LogWarning("Speak: no audioSource component attached");
             duration = subtitlesLengthModifier * Mathf.Max(Main.subtitles.Length(), subtitlesMinLength);
             timeStarted = Main.instance.TimeSinceAppStart();
-            return 0.0f;
+            return duration;
         }
 
         string path = Main.strings.StringIDToSoundFilePath(textId);
@@ -152,10 +152,12 @@ public class Speak : MonoBehaviour, SpeakInterface {
     }
 
     public void ApplyVolume() {
-        audioSource.volume = Main.instance.SettingsGetVolume();
+        if (audioSource) {
+            audioSource.volume = Main.instance.SettingsGetVolume();
+        }
     }
 
     public bool IsPlaying() {
-        return audioSource.isPlaying && audioSource.time < audioSource.clip.length;
+        return audioSource && audioSource.isPlaying && audioSource.time < audioSource.clip.length;
     }
 }

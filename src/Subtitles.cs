@@ -90,8 +90,8 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
 
             float currentTime = Main.instance.TimeSinceAppStart();
             // Elapsed time as a percentage of the speech length; 3 s into 10 s gives 30. A zero
-            // length gives infinity or NaN, which matches no page, so the previous chunk stays.
-            float differenceTime = (currentTime - startSpeak) * 100 / lengthSpeak;
+            // length shows the first page.
+            float differenceTime = lengthSpeak > 0 ? (currentTime - startSpeak) * 100 / lengthSpeak : 0;
 
             // Past 8 the value is shifted back by 8 points, so 30 becomes 22 and page switches
             // come slightly later.
@@ -152,7 +152,7 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
 
         if (curText + lengthT + 1 < text.Length)
         {
-            if (text[curText + lengthT + 1] != ' ')
+            if (text[curText + lengthT] != ' ' || text[curText + lengthT + 1] != ' ')
             {
                 for (int i = 1; i < text.Length; i++)
                 {

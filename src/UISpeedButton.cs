@@ -95,7 +95,7 @@ public class UISpeedButton : UIControl {
 	}
 
 	public override void Show(bool show, bool attenuate = true) {
-		base.Show(show);
+		base.Show(show, attenuate);
 		// Only an empty label is replaced by the name, and null stays null.
 		if (label == string.Empty)  {
 			label = name;

@@ -110,7 +110,7 @@ public class Video : UIControl
     {
         switch (eventName)
         {
-            case "uiShow":
+            case "Continue":
                 Show(false, false);
                 Main.instance.ContinueGame();
                 if (Main.isMobile)

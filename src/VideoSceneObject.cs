@@ -182,6 +182,7 @@ public class VideoSceneObject : BaseAnimatedSceneObject
 		mesh.uv = vertUvs;
 		mesh.triangles = vertIndices;
 
+		Destroy(renderer.material);
 		renderer.material = new Material(Shader.Find("Sprites/Default"));
 		renderer.material.mainTexture = _currentAnimation.videoTexture;
 

@@ -70,6 +70,8 @@ public class AchievementTests : GameTest
 	[Fact]
 	public void ToastSlidesInCountsAndGoes()
 	{
+		// Another panel's part of the same name is left alone.
+		Text other = new GameObject("Text").AddComponent<Text>();
 		GameObject panel = new GameObject("Panel");
 		panel.AddComponent<RectTransform>().localPosition = new Vector3(0, 20, 0);
 		foreach (string name in new[] { "BG", "circle", "cup" })
@@ -78,7 +80,8 @@ public class AchievementTests : GameTest
 			Part(name, panel).AddComponent<Text>();
 		panel.AddComponent<AchievementPanel>().Init("Jump", 100);
 		Run("wait 1.8");
-		Assert.Equal("Jump", GameObject.Find("Text").GetComponent<Text>().text);
+		Assert.Equal("Jump", panel.transform.Find("Text").GetComponent<Text>().text);
+		Assert.Equal("", other.text);
 		Assert.True(panel.transform.localPosition.y <= 0);
 		Run("wait 3.2");
 		Assert.Equal("100%", GameObject.Find("percent").GetComponent<Text>().text);

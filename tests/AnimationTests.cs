@@ -133,6 +133,12 @@ public class AnimationTests : Location12Test
 		Assert.False(cut.play);
 		Assert.Equal(4, cut.animatedFrameIndex);
 		Assert.Equal("f1", Sprite("Things/gate"));
+		// Without frame-rate playback a range shows its start frame at once.
+		cut.noFrameRate = true;
+		Main.scene.PlayScenario("setAnimationMULT cut 3 4 0");
+		Run("wait 0.1");
+		Assert.Equal(2, cut.animatedFrameIndex);
+		cut.noFrameRate = false;
 		// A looping range is looping again after a visit elsewhere.
 		Main.scene.PlayScenario("setAnimationMULT cut 2 4 1");
 		Run("wait 0.2");
@@ -142,6 +148,11 @@ public class AnimationTests : Location12Test
 		cut = GameObject.Find("cut").GetComponent<AnimatedMULT>();
 		Assert.True(cut.play && cut.looping);
 		Assert.Equal("", Errors.ToString());
+		// A MULT line for an object that is not there is logged and dropped; the rest of the script runs.
+		Main.scene.PlayScenario("setMULT nothing\nwaitMULT nothing\ndefine AFTER_MULT");
+		Run("wait 0.1");
+		Assert.True(Main.instance.VariablesFind("AFTER_MULT".GetHashPositive()));
+		Assert.Contains("MULT nothing object not found", Errors.ToString());
 	}
 
 	[Fact]

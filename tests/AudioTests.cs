@@ -98,6 +98,18 @@ public class AudioTests : Location12Test
 		Assert.DoesNotContain("Label:", Drawn());
 		Run("wait 0.3");
 		Assert.False(Main.scene.IsPlayScenario());
+
+		// A speaker without a voice source times the line by its subtitle.
+		Object.Destroy(voice);
+		Run("wait 0.1");
+		speak.Initialize();
+		Main.instance.SettingsSetSubtitles(true);
+		Main.scene.PlayScenario("waitSpeak vasly 1002");
+		Run("wait 3.2");
+		Assert.Contains("Label: Vasily Ivanovich: Where is the machine gun?", Drawn());
+		Assert.True(Main.scene.IsPlayScenario());
+		Run("wait 0.4");
+		Assert.False(Main.scene.IsPlayScenario());
 		Assert.Equal("", Problems());
 	}
 
@@ -121,6 +133,16 @@ public class AudioTests : Location12Test
 		Main.subtitles.Set("petka".GetHashPositive(), 1001, 0f);
 		Run("wait 0.1");
 		Assert.Equal("Label: Petka: Hello, Vasily Ivanovich!", GUI.Drawn.Last());
+		// With no length the first page is shown.
+		Main.subtitles.Set(0, 1003);
+		Run("wait 0.1");
+		Assert.Equal("Label: " + Words(1, 25), GUI.Drawn.Last());
+		// The first page ends one character before word22's last letter, which a space follows: the word stays whole.
+		Main.subtitles.Set("vasly".GetHashPositive(), 1003, 3f);
+		Run("wait 0.5");
+		Assert.Equal("Label: Vasily Ivanovich: " + Words(1, 22), GUI.Drawn.Last());
+		Run("wait 1");
+		Assert.StartsWith("Label:  " + Words(23, 46), GUI.Drawn.Last());
 	}
 
 	static string Words(int first, int last)

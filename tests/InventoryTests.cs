@@ -41,6 +41,20 @@ public class InventoryTests : ItemTest
 		Assert.Equal("", Errors.ToString());
 	}
 
+	// With no location the case opens empty with the map greyed, and its scroll does nothing.
+	[Fact]
+	public void CaseOpensWithNoLocation()
+	{
+		Boot();
+		Run("wait 4");
+		Main.ui.Case().Show(true, false);
+		Run("click 1144 101", "wait 0.5");
+		Assert.True(Main.ui.Case().Visible);
+		Assert.True(Control("MapGray").gameObject.activeSelf);
+		Assert.False(Control("Item1").gameObject.activeSelf);
+		Assert.Equal("", Errors.ToString());
+	}
+
 	[Fact]
 	public void CasePagesScrollsCutsAndFreezes()
 	{

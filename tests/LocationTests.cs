@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -95,6 +96,51 @@ public class LocationTests : PlayTest
 		Assert.False(table.OverlapPoint(p), p.ToString());
 		Assert.True(Vector2.Distance(p, new Vector2(0, -3)) < 2f, p.ToString());
 		Assert.Equal("", Errors.ToString());
+	}
+
+	// Straightened paths: a line from the grid's first column, no diagonal step between two blocked cells; a walk
+	// order that cannot be reached stops the walk. Cell (x, y) spans the world's x -12+x..-11+x, y -5+y..-4+y.
+	[Fact]
+	public void StraightLinesKeepToFreeCellsAndAnUnreachableTargetStopsTheWalk()
+	{
+		NewGame();
+		SceneMap map = Main.scene.MapLocation;
+		List<SceneMap.PathPoint> line = Cells(0, 3, 1, 2, 2, 1);
+		map.OptimizePath(ref line);
+		Assert.Equal(3, line.Count);
+		Assert.False(line[1].isControlPoint);
+		// The table's zone blocks the grid points (4,1) and (2,3), so cells (3,1) and (2,2): (2,1) to (3,2) would cut between them.
+		PolygonCollider2D table = Find("table").GetComponent<PolygonCollider2D>();
+		table.pathCount = 2;
+		table.SetPath(0, Square(-8, -1));
+		table.SetPath(1, Square(-10, 1));
+		List<SceneMap.PathPoint> cut = Cells(2, 1, 1, 1, 3, 2);
+		map.OptimizePath(ref cut);
+		Assert.Equal(3, cut.Count);
+		Assert.True(cut[1].isControlPoint);
+		// A wall across the floor at x 0.
+		table.pathCount = 1;
+		table.SetPath(0, new[] { new Vector2(-0.2f, -2.5f), new Vector2(0.2f, -2.5f), new Vector2(0.2f, 2.5f), new Vector2(-0.2f, 2.5f) });
+		string[] walks = { "W-N", "W-NE", "W-E", "W-SE", "W-S", "W-SW", "W-W", "W-NW" };
+		Run("click " + At(3, -3), "wait 0.2");
+		Assert.Contains(walks, w => Playing("petka", w));
+		Main.scene.MoveToPoint(new Vector2(-5, -3));
+		Run("wait 0.2");
+		Assert.DoesNotContain(walks, w => Playing("petka", w));
+		Assert.Equal("", Errors.ToString());
+	}
+
+	static List<SceneMap.PathPoint> Cells(params int[] xy)
+	{
+		List<SceneMap.PathPoint> cells = new List<SceneMap.PathPoint>();
+		for (int i = 0; i < xy.Length; i += 2)
+			cells.Add(new SceneMap.PathPoint(xy[i], xy[i + 1]));
+		return cells;
+	}
+
+	static Vector2[] Square(float x, float y)
+	{
+		return new[] { new Vector2(x - 0.2f, y - 0.2f), new Vector2(x + 0.2f, y - 0.2f), new Vector2(x + 0.2f, y + 0.2f), new Vector2(x - 0.2f, y + 0.2f) };
 	}
 
 	[Fact]

@@ -151,6 +151,11 @@ public class MenuTests : GameTest
 		Assert.False(Shown("Video"));
 		Assert.DoesNotContain("gui Label", end);
 		Assert.True(Shown("MainMenu/MAIN"));
+		// A video that leads to Continue continues the game through the fader.
+		Main.ui.ShowVideo("INTRO", "Continue");
+		Run("wait 3.2", "wait 2");
+		Assert.False(Shown("Video"));
+		Assert.Equal("Location01", Main.instance.GetCurrentLocationName());
 		Assert.Equal("", Errors.ToString());
 	}
 
