@@ -117,7 +117,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	{
 		commands			= null;
 		numCommands			= 0;
-		commandNumber		= (int)0;
+		commandNumber		= 0;
 		exceptionFlag		= false;
 		abortOnClick		= false;
 	}
@@ -309,7 +309,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 				case States.endScenario:
 					// The following moveToNextCommand step increments this to numCommands + 1,
 					// which is past the end and triggers Unload.
-					commandNumber = (int)numCommands;
+					commandNumber = numCommands;
 					SwitchState(States.moveToNextCommand);
 					break;	
 				case States.moveToEndCommand:
@@ -374,7 +374,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	public void Unload()
 	{
 		SwitchState(States.moveToNextCommand);
-		commandNumber	= (int)(-1);
+		commandNumber	= -1;
 		exceptionFlag	= false;
 		abortOnClick	= false;
 
@@ -1739,7 +1739,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	// Floating to object
 	bool FloatingTo(ref Command command)
 	{
-		MainCamera mainCamera = (MainCamera)UnityEngine.Object.FindObjectOfType<MainCamera>();
+		MainCamera mainCamera = UnityEngine.Object.FindObjectOfType<MainCamera>();
 		mainCamera.SetFloatingTo(Main.scene.FindSceneObject(command.firstParameter).getLocatorPos());
 
 		return false;
@@ -1747,7 +1747,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	// On/Off floating
 	bool FloatingToggle(ref Command command)
 	{
-		MainCamera mainCamera = UnityEngine.Object.FindObjectOfType<MainCamera>() as MainCamera;
+		MainCamera mainCamera = UnityEngine.Object.FindObjectOfType<MainCamera>();
 		mainCamera.SetFloatingToggle(0 != command.firstParameter);
 
 		return false;
@@ -2119,16 +2119,16 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 
 		LogCommand(command);
 
-		float toPosX = ((float)command.secondParameter - ((float)toX / 2)) / ppp;
-		float toPosY = ((float)command.thirdParameter - ((float)toY / 2)) / ppp;
+		float toPosX = (command.secondParameter - ((float)toX / 2)) / ppp;
+		float toPosY = (command.thirdParameter - ((float)toY / 2)) / ppp;
 
 		command.listenTime = Main.scene.SetMove(ownerId, toPosX, -toPosY);
 
 		if (command.fourthParameter!=0 && command.fourthParameter!=command.firstParameter)
 		{
 			// The second actor's target comes from the fifth and sixth parameters.
-			float toPosXO = ((float)command.parameter5 - ((float)toX / 2)) / ppp;
-			float toPosYO = ((float)command.parameter6- ((float)toY / 2)) / ppp;
+			float toPosXO = (command.parameter5 - ((float)toX / 2)) / ppp;
+			float toPosYO = (command.parameter6- ((float)toY / 2)) / ppp;
 			float otherTimeToMove = Main.scene.SetMove(otherId, toPosXO, -toPosYO);
 			command.listenTime = Mathf.Max(command.listenTime, otherTimeToMove);
 		}
@@ -2185,8 +2185,8 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 
 		LogCommand(command);
 
-		float toPosX = ((float)command.secondParameter - ((float)toX / 2)) / ppp;
-		float toPosY = ((float)command.thirdParameter - ((float)toY / 2)) / ppp;
+		float toPosX = (command.secondParameter - ((float)toX / 2)) / ppp;
+		float toPosY = (command.thirdParameter - ((float)toY / 2)) / ppp;
 
 		Main.scene.SetMove(ownerId, toPosX, -toPosY);
 
@@ -2212,8 +2212,8 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 			ownerId = Utils.GetHashPositive(Main.scene.GetActiveController() == "petka" ? "vasly" : "petka");
 		}
 
-		float toPosX = ((float)command.secondParameter - ((float)toX / 2)) / ppp;
-		float toPosY = ((float)command.thirdParameter - ((float)toY / 2)) / ppp;
+		float toPosX = (command.secondParameter - ((float)toX / 2)) / ppp;
+		float toPosY = (command.thirdParameter - ((float)toY / 2)) / ppp;
 
 		Main.scene.SetPos(ownerId, toPosX, -toPosY);
 
@@ -2293,7 +2293,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	// Switch camera to primary actor
 	bool SetZoneCam(ref Command command)
 	{
-		MainCamera mainCamera = (MainCamera)UnityEngine.Object.FindObjectOfType<MainCamera>();
+		MainCamera mainCamera = UnityEngine.Object.FindObjectOfType<MainCamera>();
 		mainCamera.SetLeftRightWidth(command.firstParameter, 0 == command.secondParameter ? false : true);
 
 		return true;
