@@ -2094,9 +2094,9 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	bool WaitMoveXY(ref Command command)
 	{
 
-		int toX = 800;
-		int toY = 600;
-		int ppp = 100;
+		int screenWidth = 800;
+		int screenHeight = 600;
+		int pixelsPerUnit = 100;
 
 		int ownerId   = command.firstParameter;
 		int otherId = command.fourthParameter;
@@ -2119,16 +2119,16 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 
 		LogCommand(command);
 
-		float toPosX = (command.secondParameter - ((float)toX / 2)) / ppp;
-		float toPosY = (command.thirdParameter - ((float)toY / 2)) / ppp;
+		float toPosX = (command.secondParameter - ((float)screenWidth / 2)) / pixelsPerUnit;
+		float toPosY = (command.thirdParameter - ((float)screenHeight / 2)) / pixelsPerUnit;
 
 		command.listenTime = Main.scene.SetMove(ownerId, toPosX, -toPosY);
 
 		if (command.fourthParameter!=0 && command.fourthParameter!=command.firstParameter)
 		{
 			// The second actor's target comes from the fifth and sixth parameters.
-			float toPosXO = (command.parameter5 - ((float)toX / 2)) / ppp;
-			float toPosYO = (command.parameter6- ((float)toY / 2)) / ppp;
+			float toPosXO = (command.parameter5 - ((float)screenWidth / 2)) / pixelsPerUnit;
+			float toPosYO = (command.parameter6- ((float)screenHeight / 2)) / pixelsPerUnit;
 			float otherTimeToMove = Main.scene.SetMove(otherId, toPosXO, -toPosYO);
 			command.listenTime = Mathf.Max(command.listenTime, otherTimeToMove);
 		}
@@ -2169,9 +2169,9 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	// Moving back and others to primary or secondary actor dependening of its position
 	bool MoveXY(ref Command command)
 	{
-		int toX = 800;
-		int toY = 600;
-		int ppp = 100;
+		int screenWidth = 800;
+		int screenHeight = 600;
+		int pixelsPerUnit = 100;
 
 		int ownerId   = command.firstParameter;
 		if(command.firstParameter == Utils.GetHashPositive("primary"))
@@ -2185,8 +2185,8 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 
 		LogCommand(command);
 
-		float toPosX = (command.secondParameter - ((float)toX / 2)) / ppp;
-		float toPosY = (command.thirdParameter - ((float)toY / 2)) / ppp;
+		float toPosX = (command.secondParameter - ((float)screenWidth / 2)) / pixelsPerUnit;
+		float toPosY = (command.thirdParameter - ((float)screenHeight / 2)) / pixelsPerUnit;
 
 		Main.scene.SetMove(ownerId, toPosX, -toPosY);
 
@@ -2198,9 +2198,9 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 
 		LogCommand(command);
 
-		int toX = 800;
-		int toY = 600;
-		int ppp = 100;
+		int screenWidth = 800;
+		int screenHeight = 600;
+		int pixelsPerUnit = 100;
 
 		int ownerId   = command.firstParameter;
 		if(command.firstParameter == Utils.GetHashPositive("primary"))
@@ -2212,8 +2212,8 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 			ownerId = Utils.GetHashPositive(Main.scene.GetActiveController() == "petka" ? "vasly" : "petka");
 		}
 
-		float toPosX = (command.secondParameter - ((float)toX / 2)) / ppp;
-		float toPosY = (command.thirdParameter - ((float)toY / 2)) / ppp;
+		float toPosX = (command.secondParameter - ((float)screenWidth / 2)) / pixelsPerUnit;
+		float toPosY = (command.thirdParameter - ((float)screenHeight / 2)) / pixelsPerUnit;
 
 		Main.scene.SetPos(ownerId, toPosX, -toPosY);
 
