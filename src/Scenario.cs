@@ -499,10 +499,10 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 			if(text.IndexOf("//")>=0)
 				text = text.Remove(text.IndexOf("//"));
 
-			string[] commandLines = text.Split(" "[0]);
-			if(string.Compare(commandLines[0], "playScenarioObject") == 0)
+			string[] commandWords = text.Split(" "[0]);
+			if(string.Compare(commandWords[0], "playScenarioObject") == 0)
 			{
-				outText += GetScenarioObj(commandLines[1], commandLines[2]);
+				outText += GetScenarioObj(commandWords[1], commandWords[2]);
 			}
 			else
 			{
@@ -532,14 +532,14 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 			if(individualText.IndexOf("//")>=0)
 				individualText = individualText.Remove(individualText.IndexOf("//"));
 
-			string[] commandLines = individualText.Split(" "[0]);
-			if(string.Compare(commandLines[0], "waitMULT") == 0)
+			string[] commandWords = individualText.Split(" "[0]);
+			if(string.Compare(commandWords[0], "waitMULT") == 0)
 			{
-				outText += replaceMULT(commandLines[1]);
+				outText += replaceMULT(commandWords[1]);
 			}
-			else if (string.Compare(commandLines[0], "setMULT") == 0)
+			else if (string.Compare(commandWords[0], "setMULT") == 0)
 			{
-				outText += replaceMULTSet(commandLines[1]);
+				outText += replaceMULTSet(commandWords[1]);
 			}     
 			else   
 			{
@@ -554,10 +554,10 @@ public class Scenario : MonoBehaviour, ScenarioInterface
 	/// Maps an action name to its Action value. Unknown names stay toClick, and when several names
 	/// match, the last check wins.
 	/// </summary>
-	private string GetScenarioObj(string inPar1, string inPar2)
+	private string GetScenarioObj(string actionName, string objectName)
 	{	
-		int firstParam = Utils.GetHashPositive(inPar1);
-		int secondParam = Utils.GetHashPositive(inPar2);
+		int firstParam = Utils.GetHashPositive(actionName);
+		int secondParam = Utils.GetHashPositive(objectName);
 
 		SceneObject sceneObject = Main.scene.FindSceneObject(secondParam);
 		Action elementAction = Action.toClick;
