@@ -50,8 +50,7 @@ public class ManagerAsset {
 	}
 
 	public Object GetAssetSpeech(string name){
-		Object tmp = bundleSpeech.LoadAsset (name);
-		return tmp;
+		return bundleSpeech.LoadAsset (name);
 	}
 
 	public Object GetBundleLoad(){

@@ -123,8 +123,7 @@ public class Strings : MonoBehaviour, StringsInterface
 
 	public string TranslateString(string label)
 	{
-		int strLabel = Utils.GetHashPositive(label);
-		return GetString(strLabel);
+		return GetString(Utils.GetHashPositive(label));
 	}
 
 	public string StringIDToSoundFilePath(int id)
