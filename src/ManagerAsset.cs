@@ -7,16 +7,16 @@ public class ManagerAsset {
 	string assetPath;
 	AssetBundle bundleSpeech;
 
-	Object objectTmp;
+	Object downloadedAsset;
 
 	public ManagerAsset(){
 		assetPath = Application.streamingAssetsPath + "/AssetBundles/";
 	}
 
 	public void LoadRes(){
-		var loadedResource = Path.Combine(Application.streamingAssetsPath, "speech");
-		Debug.Log(loadedResource);
-		var www = new WWW(loadedResource);
+		var urlPath = Path.Combine(Application.streamingAssetsPath, "speech");
+		Debug.Log(urlPath);
+		var www = new WWW(urlPath);
 		while (!www.isDone) {}
 		File.WriteAllBytes(Application.persistentDataPath + "/speech", www.bytes);
 		bundleSpeech = AssetBundle.LoadFromFile(Application.persistentDataPath + "/speech");
@@ -35,9 +35,9 @@ public class ManagerAsset {
 			bundleName = name;
 		}
 
-		var loadedResource = Path.Combine(Application.streamingAssetsPath, bundleName);
-		Debug.Log(loadedResource);
-		var www = new WWW(loadedResource);
+		var urlPath = Path.Combine(Application.streamingAssetsPath, bundleName);
+		Debug.Log(urlPath);
+		var www = new WWW(urlPath);
 
 		while (!www.isDone) {}
 		File.WriteAllBytes(Application.persistentDataPath + "/" + bundleName, www.bytes);
@@ -54,7 +54,7 @@ public class ManagerAsset {
 	}
 
 	public Object GetBundleLoad(){
-		return objectTmp;
+		return downloadedAsset;
 	}
 
 	public System.Collections.IEnumerator WaitForDownload(string name, string bundleName = ""){
@@ -65,7 +65,7 @@ public class ManagerAsset {
 		WWW www = new WWW(urlPath);
 		yield return www;
 		AssetBundle bundle = www.assetBundle;
-		objectTmp = bundle.LoadAsset (name);
+		downloadedAsset = bundle.LoadAsset (name);
 		bundle.Unload (false);
 	}
 }
