@@ -37,12 +37,12 @@ public class UITextButton : UISpeedButton {
         if (fontSize < 1)
 			fontSize = 1;
         //用于计算屏幕缩放的两个世界坐标点
-		Vector3 scf = new Vector3(0, 0, 0);
-		Vector3 scs = new Vector3(1, 0, 0);
+		Vector3 worldPoint0 = new Vector3(0, 0, 0);
+		Vector3 worldPoint1 = new Vector3(1, 0, 0);
 		// Uses the first Camera found, which need not be the main one.
-		Camera cc = FindObjectOfType<Camera>();
-		Vector3 p0 = cc.WorldToScreenPoint(scf);
-		Vector3 p1 = cc.WorldToScreenPoint(scs);
+		Camera camera = FindObjectOfType<Camera>();
+		Vector3 p0 = camera.WorldToScreenPoint(worldPoint0);
+		Vector3 p1 = camera.WorldToScreenPoint(worldPoint1);
         // 获取字体大小
 		float currentFontSize = (p1.x - p0.x) * 0.01f;
         //获得TextMesh实例(这个实例要确认存在)
@@ -67,25 +67,25 @@ public class UITextButton : UISpeedButton {
 			// With empty text, the key is built from names from this object up to, not including,
 			// "ui", outermost first: ui/menu/start gives "menustart". Numeric keys are looked up
 			// by id, and unknown keys show as "<key>".
-			string tt = text;
+			string key = text;
             //如果当前文字为空则用到"ui"为止的各级物体名拼接
-			if (string.IsNullOrEmpty(tt))
+			if (string.IsNullOrEmpty(key))
 				for (; null != t; t = t.parent) {
 					if ("ui" == t.gameObject.name) break;
-					tt = t.name + tt;
+					key = t.name + key;
 				}
 			//确认翻译组件存在
 			if (null == Main.strings)
 				Main.LoadStrings();
 			int i;
             //转换当前获得的文字格式
-			if (int.TryParse(tt, out i))
+			if (int.TryParse(key, out i))
 				translatedText = Main.strings.GetString(i);
 			else
-				translatedText = Main.strings.TranslateString(tt);
+				translatedText = Main.strings.TranslateString(key);
             //如果不存在则显示 初始值 （就是一个默认值，当前组件没有这个文字的情况下）
 			if (null == translatedText)
-				translatedText = "<" + tt + ">";
+				translatedText = "<" + key + ">";
 		}
         //获取TextMesh 实例
 		TextMesh mesh = GetComponent<TextMesh>();
