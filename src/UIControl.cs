@@ -83,25 +83,25 @@ public class UIControl : AnimatedSceneObject {
 		if (count > 0) item0.SetVisible(true);
 
 		for (int i=1; i<count; i++) {
-			UIControl iX = GetControl("item"+i);
-			if (null != iX) {
-				iX.SetVisible(true);
+			UIControl item = GetControl("item"+i);
+			if (null != item) {
+				item.SetVisible(true);
 				continue;
 			}
 
 			// Clones go under item0's parent and start at its local position, rotation and scale.
-			iX = UnityEngine.Object.Instantiate<UIControl>(item0);
-			iX.gameObject.name = "item"+i;
-			iX.gameObject.transform.parent = item0.gameObject.transform.parent;
-			iX.gameObject.transform.localPosition = item0.gameObject.transform.localPosition;
-			iX.gameObject.transform.eulerAngles = item0.gameObject.transform.eulerAngles;
-			iX.gameObject.transform.localScale = item0.gameObject.transform.localScale;
+			item = UnityEngine.Object.Instantiate<UIControl>(item0);
+			item.gameObject.name = "item"+i;
+			item.gameObject.transform.parent = item0.gameObject.transform.parent;
+			item.gameObject.transform.localPosition = item0.gameObject.transform.localPosition;
+			item.gameObject.transform.eulerAngles = item0.gameObject.transform.eulerAngles;
+			item.gameObject.transform.localScale = item0.gameObject.transform.localScale;
 		}
 		int j=count;
 		while (true) {
-			UIControl iX = GetControl("item"+j);
-			if (null == iX) break;
-			iX.SetVisible(false);
+			UIControl item = GetControl("item"+j);
+			if (null == item) break;
+			item.SetVisible(false);
 			j++;
 		}
 	}
