@@ -15,8 +15,8 @@ public class UISlider : UISpeedButton {
 	public float rightRangeS = 0.5f;
 	private float value = 0.5f;
 
-	public void SetValue(float attitude) {
-		value = Utils.Saturate(attitude);
+	public void SetValue(float newValue) {
+		value = Utils.Saturate(newValue);
 		UIControl slider = GetControl("slider");
 		Vector3 lp = slider.transform.localPosition;
 		// For example, ranges 0.5 and 0.5 with value 0.25 put the knob 0.25 left of this control.
