@@ -43,9 +43,9 @@ public class SettingsMenu : UIControl
     {
         // The left interface mirrors the active-object setting, so it changes at once when that
         // setting toggles.
-        InterfeceLeft i = Main.ui.InterfaceLeft();
+        InterfeceLeft interfaceLeft = Main.ui.InterfaceLeft();
         {
-            i.Show(Main.instance.SettingsGetActiveObject(), false);
+            interfaceLeft.Show(Main.instance.SettingsGetActiveObject(), false);
         }
 
         if (Main.instance.SettingsGetSubtitles()) {
