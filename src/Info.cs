@@ -31,16 +31,16 @@ public class Info : UIControl
         float lineHeight = s.CalcHeight(new GUIContent(""), 0.0f);
         float lineLeft = lineHeight * leftOffsetInLines;
         float lineWidth = Screen.width - lineLeft * 2.0f;
-        // Top holds the wrapped text's height rather than a position.
-        float top = s.CalcHeight(new GUIContent(text), lineWidth);
-        float vCenter = Screen.height * 0.75f - top * 0.5f;
+        // textHeight holds the wrapped text's height rather than a position.
+        float textHeight = s.CalcHeight(new GUIContent(text), lineWidth);
+        float textTop = Screen.height * 0.75f - textHeight * 0.5f;
 		Color	alpha = Color.white;
 		alpha.a = attenuation;
 		GUI.color = alpha;
 
 		// The backdrop is three times the text's height and extends 1.5 heights past the text on
 		// each side.
-		Rect r = new Rect(lineLeft - top * 1.5f, vCenter - top, lineWidth + top * 1.5f * 2.0f, top + top * 2.0f);
+		Rect r = new Rect(lineLeft - textHeight * 1.5f, textTop - textHeight, lineWidth + textHeight * 1.5f * 2.0f, textHeight + textHeight * 2.0f);
 		r.width = Utils.Max(r.width, r.height * 2.0f);		
 
 		Rect		left = new Rect(r.x, r.y, r.height, r.height);
@@ -57,7 +57,7 @@ public class Info : UIControl
 		GUI.DrawTextureWithTexCoords(center, sprite.texture, centerUV);
 		
 		alpha = textColor;
-		Rect r2 = new Rect(lineLeft, vCenter, lineWidth, top);
+		Rect r2 = new Rect(lineLeft, textTop, lineWidth, textHeight);
 		// Four copies drawn half-transparent black and offset by one pixel form an outline behind
 		// the text.
 		s.normal.textColor = new Color(0.0f, 0.0f, 0.0f, 0.5f);
