@@ -469,10 +469,10 @@ public class Main : MonoBehaviour
 	{
 		// Each uint in the hints list holds 32 hint flags. Index 70 needs element 2 (70 >> 5), so
 		// the list grows to 3 entries.
-		int Count = (index >> 5) + 1;
+		int count = (index >> 5) + 1;
 		if (null == state.hints)
 			state.hints = new List<uint>();
-		while (state.hints.Count < Count)
+		while (state.hints.Count < count)
 			state.hints.Add(0);
 	}
 
