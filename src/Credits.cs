@@ -109,7 +109,7 @@ public class Credits : UIControl
 		
 		if (currentFrame >= 0 && currentFrame < numFrames)
 		{
-			CreditsScreen	control = (CreditsScreen)GetControl<CreditsScreen>("screen" + (currentFrame + 1));
+			CreditsScreen	control = GetControl<CreditsScreen>("screen" + (currentFrame + 1));
 			
 			// FrameRate is the share of a screen's duration used per second; at the default 0.5 a
 			// screen lasts about 2 seconds.

@@ -82,7 +82,7 @@ public class MainMenu : UIControl
 			speed -= (int)speed;
             // This turns the sawtooth into a triangle wave from 0 to 1 and back; one full pulse
             // takes about 13.3 seconds at a speed of 0.075.
-            speed = 1.0f - Mathf.Abs(0.5f - (float)speed) * 2.0f;
+            speed = 1.0f - Mathf.Abs(0.5f - speed) * 2.0f;
             speed = Utils.Delinearize(speed);
 			// The moon's scale ranges from 0.875 to 1.125.
 			speed = 1.0f + (speed - 0.5f) * moonPower;
