@@ -31,7 +31,6 @@ public class Info : UIControl
         float lineHeight = s.CalcHeight(new GUIContent(""), 0.0f);
         float lineLeft = lineHeight * leftOffsetInLines;
         float lineWidth = Screen.width - lineLeft * 2.0f;
-        // textHeight holds the wrapped text's height rather than a position.
         float textHeight = s.CalcHeight(new GUIContent(text), lineWidth);
         float textTop = Screen.height * 0.75f - textHeight * 0.5f;
 		Color	alpha = Color.white;
