@@ -20,37 +20,37 @@ public class Map2 : Map
 	}
 
 	public void flicker(int loc) {
-		StartCoroutine(flicke(loc, 300));
+		StartCoroutine(FlickerLocation(loc, 300));
 	}
 
 	/// <summary>
 	/// waitTime 300 gives 300 * 0.01 = 3 passes, each 0.5 s (on 0.25 s, off 0.25 s), so about 1.5 s
 	/// of blinking.
 	/// </summary>
-	private IEnumerator flicke (int loc, int waitTime) {
+	private IEnumerator FlickerLocation (int loc, int waitTime) {
 		for (int i = 0; i < waitTime * 0.01f; i++) {
-			string nameL = string.Empty;
+			string locationName = string.Empty;
 			if (Utils.GetHashPositive("LOC27") == loc) {
-				nameL = "LOC27";
+				locationName = "LOC27";
 			}
 			if (Utils.GetHashPositive("LOC31") == loc) {
-				nameL = "LOC31";
+				locationName = "LOC31";
 			}
 			if (Utils.GetHashPositive("LOC33") == loc) {
-				nameL = "LOC33";
+				locationName = "LOC33";
 			}
 			if (Utils.GetHashPositive("LOC35") == loc) {
-				nameL = "LOC35";
+				locationName = "LOC35";
 			}
 			if (Utils.GetHashPositive("LOC38") == loc) {
-				nameL = "LOC38";
+				locationName = "LOC38";
 			}
-			// If loc matches none of the listed hashes, nameL stays empty and the control lookup
+			// If loc matches none of the listed hashes, locationName stays empty and the control lookup
 			// uses an empty name.
 			yield return new WaitForSeconds(0.25f);
-			GetControl<UISpeedButton>(nameL).SetOn();
+			GetControl<UISpeedButton>(locationName).SetOn();
 			yield return new WaitForSeconds(0.25f);
-			GetControl<UISpeedButton>(nameL).SetOff();
+			GetControl<UISpeedButton>(locationName).SetOff();
 		}
 		// Clears the pending request so later Show calls do not blink again.
 		locName = 0;
