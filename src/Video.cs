@@ -151,12 +151,12 @@ public class Video : UIControl
         uiShow = inUiShow;
 
         // Only Russian selects "_RU"; every other language falls back to the "_EN" audio.
-        string isRus = "_EN";
-        if (Main.instance.language == Main.Lang.RU) isRus = "_RU";
+        string languageSuffix = "_EN";
+        if (Main.instance.language == Main.Lang.RU) languageSuffix = "_RU";
 
         // A language-neutral clip wins over a localized one. For nameFile "intro" this tries
         // Videos/S/intro, then Videos/S/intro_EN (or intro_RU).
-        audioClip = (Resources.Load("Videos/S/" + nameFile) as AudioClip) ?? (Resources.Load("Videos/S/" + nameFile + isRus) as AudioClip);
+        audioClip = (Resources.Load("Videos/S/" + nameFile) as AudioClip) ?? (Resources.Load("Videos/S/" + nameFile + languageSuffix) as AudioClip);
 
         videoClip = Resources.Load("Videos/V/" + nameFile) as UnityEngine.Video.VideoClip;
 
