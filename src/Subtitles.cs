@@ -77,11 +77,11 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
         if (null != text)
         {       
             int maxSymInString = 170;
-            int maxCoInWindow = 340;
+            int maxSymInWindow = 340;
 
             // Text up to 340 characters is shown whole, without paging, and lengthSpeak is not
             // used.
-            if (text.Length <= maxCoInWindow)
+            if (text.Length <= maxSymInWindow)
             {
                 cutText = text;
                 return;
@@ -114,16 +114,16 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
                 {
                     // Page n starts at n*170. The last page is cut at the text end, so with 400
                     // characters page 2 covers 340..399, a length of 60.
-                    int currentText = (int)currentNumIndow * maxSymInString;
+                    int textStart = (int)currentNumIndow * maxSymInString;
                     int lengthText = maxSymInString;
-                    if (lengthText + currentText > text.Length)
+                    if (lengthText + textStart > text.Length)
                     {
-                        int delta = (currentText + maxSymInString) - text.Length;
-                        lengthText = Mathf.CeilToInt(lengthText - ((currentText + maxSymInString) - text.Length));
+                        int delta = (textStart + maxSymInString) - text.Length;
+                        lengthText = Mathf.CeilToInt(lengthText - ((textStart + maxSymInString) - text.Length));
                     }
 
-                    if ((currentText + lengthText) <= text.Length)
-                        RightWord(currentText, lengthText);
+                    if ((textStart + lengthText) <= text.Length)
+                        RightWord(textStart, lengthText);
                 }
 
                 currentPercentage += maxPercentageWindow;
@@ -136,29 +136,29 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
         }
     }
 
-    void RightWord1(int curText, int lengthT)
+    void RightWord1(int textStart, int lengthText)
     {
-        cutText = text.Substring(curText, lengthT);
+        cutText = text.Substring(textStart, lengthText);
     }
 
     /// <summary>
     /// Widens the chunk to whole words. The right edge extends to the next space or the text end,
     /// and a word cut at the start is skipped.
     /// </summary>
-    void RightWord(int curText, int lengthT)
+    void RightWord(int textStart, int lengthText)
     {
         int positionRight = 0;
         int positionLeft = 0;
 
-        if (curText + lengthT + 1 < text.Length)
+        if (textStart + lengthText + 1 < text.Length)
         {
-            if (text[curText + lengthT] != ' ' || text[curText + lengthT + 1] != ' ')
+            if (text[textStart + lengthText] != ' ' || text[textStart + lengthText + 1] != ' ')
             {
                 for (int i = 1; i < text.Length; i++)
                 {
-                    if (curText + lengthT + i < text.Length)
+                    if (textStart + lengthText + i < text.Length)
                     {
-                        if (text[curText + lengthT + i] == ' ')
+                        if (text[textStart + lengthText + i] == ' ')
                         {
                             positionRight = i;
                             break;
@@ -176,10 +176,10 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
         {
             // Final chunk: if it starts mid-word and no space follows, this returns without
             // updating cutText.
-            if (text[curText - 1] != ' ')
+            if (text[textStart - 1] != ' ')
             {
                 bool flag = true;
-                for (int i = curText; i < text.Length; i++)
+                for (int i = textStart; i < text.Length; i++)
                 {
                     if (text[i] == ' ')
                     {
@@ -191,11 +191,11 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
             }
         }
 
-        if (curText != 0 && text[curText - 1] != ' ')
+        if (textStart != 0 && text[textStart - 1] != ' ')
         {
             for (int i = 1; i < text.Length; i++)
             {
-                if ((curText + i) < text.Length && text[curText + i] == ' ')
+                if ((textStart + i) < text.Length && text[textStart + i] == ' ')
                 {
                     positionLeft = i;
                     break;
@@ -203,7 +203,7 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
             }
         }
 
-        cutText = text.Substring(curText + positionLeft, lengthT + positionRight - positionLeft);
+        cutText = text.Substring(textStart + positionLeft, lengthText + positionRight - positionLeft);
     }
     
     void OnGUI()
