@@ -32,7 +32,7 @@ public interface SpeakInterface
     /// <param name="objectId">Идентификатор объекта</param>
     /// <param name="textId">Идентификатор текста</param>
     /// <returns>-1 - Ошибка установки</returns>
-    float Set(int objectId, int textId, int echo = 0, int inName = -1, int n = -1);
+    float Set(int objectId, int textId, int echo = 0, int inName = -1, int settingsIndex = -1);
     
     void Remove();
     

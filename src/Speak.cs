@@ -21,7 +21,7 @@ public class Speak : MonoBehaviour, SpeakInterface {
 
     private float currTime;
 
-    private int indexN;
+    private int settingsIndex;
     private int randomNum;
     private string nameMULT;
 
@@ -50,12 +50,12 @@ public class Speak : MonoBehaviour, SpeakInterface {
 
             if (objectMULT != null) {
                 int start = 1;
-                // With n of -1, frames come from the whole timeline; otherwise they come from that
+                // With settingsIndex of -1, frames come from the whole timeline; otherwise they come from that
                 // settings entry.
                 int end = objectMULT.timeLine.framesCount;
-                if (indexN != -1) {
-                    start = objectMULT.settings[indexN].startFrame;
-                    end = objectMULT.settings[indexN].endFrame;
+                if (settingsIndex != -1) {
+                    start = objectMULT.settings[settingsIndex].startFrame;
+                    end = objectMULT.settings[settingsIndex].endFrame;
                 }
                 if (levelSum > 0.2 && Main.instance.TimeSinceAppStart() > currTime) {
                     // The upper bound is exclusive, so talking frames run from start+1 to end, and
@@ -102,9 +102,9 @@ public class Speak : MonoBehaviour, SpeakInterface {
     /// An echo of 1 uses Echo, 2 uses EchoMax, and any other value uses NoEcho. Returns seconds to
     /// wait.
     /// </summary>
-    public float Set(int objectId, int textId, int echo = 0,int inName = -1, int n = -1) {
+    public float Set(int objectId, int textId, int echo = 0,int inName = -1, int settingsIndex = -1) {
         Remove();
-        indexN = n;
+        this.settingsIndex = settingsIndex;
         isSpeaking = true;
 
         
