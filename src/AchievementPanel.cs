@@ -13,7 +13,7 @@ public class AchievementPanel : MonoBehaviour {
     private Text achievementUnlocked, percent;
     private RectTransform panel;
     private Text text;
-    private float procentInt;
+    private float achievementPercent;
 
     public void Init(string textAchievement, float procAchievement) {
         StartCoroutine(Animation(textAchievement, procAchievement));
@@ -22,7 +22,7 @@ public class AchievementPanel : MonoBehaviour {
     IEnumerator Animation(string textAchievement, float procAchievement) {
         yield return new WaitForSeconds(1.5f);
 
-        procentInt = procAchievement;
+        achievementPercent = procAchievement;
         // Parts are looked up by name among the active objects of this panel, itself included.
         text = GetObjectByName<Text>("Text");
         if (text != null) {
@@ -59,7 +59,7 @@ public class AchievementPanel : MonoBehaviour {
         float fill = 0f;
         // A value of 37 gives 0.37. Fill rises in steps of 0.02, so the ring can end at 0.38 and
         // briefly show 38%.
-        float lim = (procentInt / 100);
+        float lim = (achievementPercent / 100);
         while (fill < lim) {
             yield return new WaitForSeconds(0.001f);
             fill += 0.02f;
@@ -67,12 +67,12 @@ public class AchievementPanel : MonoBehaviour {
             circle.fillAmount = fill;
         }
         // Replaces the stepped count with the exact value.
-        percent.text = procentInt + "%";
+        percent.text = achievementPercent + "%";
 
         yield return new WaitForSeconds(0.5f);
 
         // Only exactly 100 swaps the number for the cup.
-        if (procentInt == 100) {
+        if (achievementPercent == 100) {
             percent.text = string.Empty;
             alpha = 0f;
             while (alpha < 0.8f) {
