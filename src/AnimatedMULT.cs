@@ -239,7 +239,7 @@ public class AnimatedMULT : SceneObject {
 
 			// Sprite for Change
 			var name = data.Name;
-			var sfn = data.FileName;
+			var spriteFileName = data.FileName;
 
 			// Find Object if Exists:
 			SceneObject so = Main.scene.FindSceneObject(name.GetHashPositive());
@@ -266,17 +266,17 @@ public class AnimatedMULT : SceneObject {
 				// Sprites are looked up by asset name matching FileName; with no match the
 				// renderer keeps its current sprite.
 				for(int k = 0; k < _sprites.Length; k++) {
-					if(_sprites[k].name == sfn) {
+					if(_sprites[k].name == spriteFileName) {
 						sprite = _sprites[k];
 						break;
 					}
 				}
 				if(sprite) {
 					SpriteRenderer(go).sprite = sprite;
-					Sorted so1 = go.GetComponent<Sorted>();
+					Sorted sorted = go.GetComponent<Sorted>();
 					// Objects with Sorted, or not already on "front", go to the "things" layer
 					// before the scene is re-sorted.
-					if(so1 != null || SpriteRenderer(go).sortingLayerName != "front") SpriteRenderer(go).sortingLayerName = "things";
+					if(sorted != null || SpriteRenderer(go).sortingLayerName != "front") SpriteRenderer(go).sortingLayerName = "things";
 					Main.scene.ZOrderSort1();								//=============================================  ZORDER
 				}
 				if(go != null) {
