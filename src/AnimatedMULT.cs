@@ -156,7 +156,7 @@ public class AnimatedMULT : SceneObject {
 			if(indexFrame > frameEnd) {
 				// Restarting the clock and clearing played flags replays the whole range on the
 				// next update.
-				startTime = (float)Main.instance.TimeSinceAppStart();
+				startTime = Main.instance.TimeSinceAppStart();
 				for(int i = frameStart; i <= frameEnd; i++)
 					timeLine.frames[i].played = false;
 				return;
@@ -197,11 +197,11 @@ public class AnimatedMULT : SceneObject {
 			// The update that passes frameEnd ends playback, clears this object's clip and records
 			// timeStop.
 			play = false;
-			startTime = (float)Main.instance.TimeSinceAppStart();
+			startTime = Main.instance.TimeSinceAppStart();
 			AudioSource audio = gameObject.GetComponent<AudioSource>();
 			if(audio != null)
 				audio.clip = null;
-			timeStop = (float)Main.instance.TimeSinceAppStart();
+			timeStop = Main.instance.TimeSinceAppStart();
 		}
 
 		// Objects hidden by a zero-size sprite this update are dropped from the list after one
@@ -373,7 +373,7 @@ public class AnimatedMULT : SceneObject {
 			frameEnd = countFrame - 1;
 
 		this.looping = floop;
-		startTime = (float)Main.instance.TimeSinceAppStart();
+		startTime = Main.instance.TimeSinceAppStart();
 		play = true;
 
 		for(int i = frameStart; i <= frameEnd; i++)
@@ -406,10 +406,10 @@ public class AnimatedMULT : SceneObject {
 			}
 		}
 		play = false;
-		startTime = (float)Main.instance.TimeSinceAppStart();
+		startTime = Main.instance.TimeSinceAppStart();
 		AudioSource audio = gameObject.GetComponent<AudioSource>();
 		if(audio != null)
 			audio.clip = null;
-		timeStop = (float)Main.instance.TimeSinceAppStart();
+		timeStop = Main.instance.TimeSinceAppStart();
 	}
 }

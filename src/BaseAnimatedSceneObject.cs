@@ -141,7 +141,7 @@ public class BaseAnimatedSceneObject : SceneObject {
 					isPlaying = false;
 				else {
 					frame = 0;
-					startTime = (float)Main.instance.TimeSinceAppStart();
+					startTime = Main.instance.TimeSinceAppStart();
 				}
 			}
 		} else {
@@ -186,7 +186,7 @@ public class BaseAnimatedSceneObject : SceneObject {
 				// Backdates the clock so resuming after OnEnable continues at the saved frame.
 				startTime = Main.instance.TimeSinceAppStart() - frameIndex / currentAnimation.frameRate;
 			} else {
-				startTime = (float)Main.instance.TimeSinceAppStart();
+				startTime = Main.instance.TimeSinceAppStart();
 			}
 		} else {
 			AudioSource().clip = currentAnimation.audioClip;
@@ -209,7 +209,7 @@ public class BaseAnimatedSceneObject : SceneObject {
 			InvalidateAnimation();
 		currentAnimation = null;
 		frameIndex = -1;
-		startTime = (float)Main.instance.TimeSinceAppStart();
+		startTime = Main.instance.TimeSinceAppStart();
 
 		currentAnimation = newAnimation;
 		if(currentAnimation == null)

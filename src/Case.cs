@@ -107,7 +107,7 @@ public class Case : UIControl
 		GetControl<UIControl>("MapGray").gameObject.SetActive(deadMap);
 
 		// Constraint
-		float scrollEdge = (float)(Main.scene != null ? Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count : 0) / (float)numItems;
+		float scrollEdge = (float)(Main.scene != null ? Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count : 0) / numItems;
 		// If the inventory shrank while closed, the offset may point past the last page; it is
 		// pulled back to the last one.
 		if (scrollOffset >= scrollEdge)
@@ -189,7 +189,7 @@ public class Case : UIControl
 	public void ScrollRight()
 	{
 		// Constraint
-		float scrollEdge = (float)(Main.scene != null ? Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count : 0) / (float)numItems;
+		float scrollEdge = (float)(Main.scene != null ? Main.instance.InventoryGetNames(Main.scene.GetInventoryID()).Count : 0) / numItems;
 		if (scrollOffset + 1 >= scrollEdge)
 			return;
 

@@ -52,7 +52,7 @@ public class Circle : UIControl
 		float baseAngle = 0;
 
 		if (numCircles > 0)
-			baseAngle = 360.0f / (float)(numCircles);
+			baseAngle = 360.0f / numCircles;
 
 		baseAngle = Utils.Min(baseAngle, maxAngle);
 
