@@ -346,8 +346,7 @@ public class AnimatedMULT : SceneObject {
 	}
 
 	protected SpriteRenderer SpriteRenderer(GameObject obj) {
-		SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
-		return sr;
+		return obj.GetComponent<SpriteRenderer>();
 	}
 
 	/// <summary>

@@ -235,8 +235,7 @@ public class Case : UIControl
 					Info info = GetControl<Info>("../Info");
 					if (null != info)
 					{
-						string hints = Main.instance.HintsRead();
-						info.SetText(hints);
+						info.SetText(Main.instance.HintsRead());
 						info.Show(true);
 					}
 

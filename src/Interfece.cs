@@ -27,8 +27,7 @@ public class Interfece : UIControl
 		{
 			return;
 		}
-		string controller = Main.scene.GetActiveController();
-		SetState(controller);
+		SetState(Main.scene.GetActiveController());
 	}
 	public override void SceneObjectUpdate()
 	{
@@ -40,8 +39,7 @@ public class Interfece : UIControl
 		// through SetState on every update.
 		if (Main.scene.GetStatus() == StatusScene.UNLOCK)
 		{
-			string controller = Main.scene.GetActiveController();
-			SetState(controller);
+			SetState(Main.scene.GetActiveController());
 		}
 		// The vasly button is usable only while the scene has a vasly controller.
 		if (Main.scene.FindController("vasly"))

@@ -118,7 +118,6 @@ public class Subtitles : MonoBehaviour, SubtitlesInterface
                     int lengthText = maxSymInString;
                     if (lengthText + textStart > text.Length)
                     {
-                        int delta = (textStart + maxSymInString) - text.Length;
                         lengthText = Mathf.CeilToInt(lengthText - ((textStart + maxSymInString) - text.Length));
                     }
 

@@ -212,8 +212,7 @@ public class VideoSceneObject : BaseAnimatedSceneObject
 			binaryReader.ReadInt32();
 			binaryReader.ReadInt32();
 			
-			int retval = binaryReader.ReadInt32();
-			return retval;
+			return binaryReader.ReadInt32();
 		}
 		
 		return numFrames;
