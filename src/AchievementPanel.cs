@@ -48,7 +48,7 @@ public class AchievementPanel : MonoBehaviour {
             yield return new WaitForSeconds(0.0001f);
         }
 
-        float alpha = 00f;
+        float alpha = 0f;
         while (alpha < 0.8f) {
             alpha += 0.02f;
             text.color = new Color(1, 1, 1, alpha);
