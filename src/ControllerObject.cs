@@ -291,7 +291,7 @@ public class ControllerObject : SceneObject
         Delineation delineation = new Delineation();
         // Interaction data is read from a text resource named after the game object plus
         // "Controller".
-        delineation.LoadList2("Texts/" + this.gameObject.name + "Controller");
+        delineation.LoadList("Texts/" + this.gameObject.name + "Controller");
         delineation.SetDefault(defaultActions, "default");
 
         #endregion //Actions initialization 

@@ -550,7 +550,7 @@ public class Main : MonoBehaviour
 		// Default actions for every type are filled from the "Texts/preInventory" list after all
 		// the types are collected.
 		Base.Scene.Delineation.Delineation load = new Base.Scene.Delineation.Delineation ();
-		load.LoadList2 ("Texts/preInventory");
+		load.LoadList ("Texts/preInventory");
 		for (int index = 0; index < objectTypes.Count; index++) {
 			load.SetDefault (objectTypes [index].actions, objectTypes [index].name);
 		}

@@ -1010,8 +1010,8 @@ public class Scene : MonoBehaviour, SceneInterface
 
         delineation = new Base.Scene.Delineation.Delineation();
 
-        delineation.LoadList2("Texts/AllLocations");
-        delineation.Load2("Scenarios/" + GetLocationName());
+        delineation.LoadList("Texts/AllLocations");
+        delineation.Load("Scenarios/" + GetLocationName());
 
 
         DefaultScenario = delineation.GetDefaultScenario();

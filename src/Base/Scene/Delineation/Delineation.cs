@@ -27,11 +27,11 @@ namespace Base.Scene.Delineation
         /// A missing asset, unreadable XML or a list without attributes is only logged, and the
         /// earlier bundles stay in place.
         /// </summary>
-        public void LoadList2(string pathToList2)
+        public void LoadList(string pathToList)
         {
             try
             {
-                TextAsset mytxtData = (TextAsset)Resources.Load(pathToList2);
+                TextAsset mytxtData = (TextAsset)Resources.Load(pathToList);
                 XmlSerializer xmlList = new XmlSerializer(typeof(XmlList));
                 XmlList list;
                 using (TextReader textReader = new StringReader(mytxtData.text))
@@ -42,7 +42,7 @@ namespace Base.Scene.Delineation
                 // themselves are present.
                 if (null == list || null == list.attributes)
                 {
-                    Debug.LogErrorFormat("Invalid structure in file {0}", pathToList2);
+                    Debug.LogErrorFormat("Invalid structure in file {0}", pathToList);
                     return;
                 }
                 nameBundle = list.nameBundle;
@@ -50,7 +50,7 @@ namespace Base.Scene.Delineation
             }
             catch (Exception ex)
             {
-                Debug.LogError(ex.Message + " in file " + pathToList2);
+                Debug.LogError(ex.Message + " in file " + pathToList);
             }
         }
 
@@ -58,7 +58,7 @@ namespace Base.Scene.Delineation
         /// Reads "&lt;path&gt;/actions" and "&lt;path&gt;/dialogs"; a failure in actions is logged,
         /// but a failure in dialogs is not caught and reaches the caller.
         /// </summary>
-        public void Load2(string pathToXml)
+        public void Load(string pathToXml)
         {
             try
             {
