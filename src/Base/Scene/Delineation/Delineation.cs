@@ -31,12 +31,12 @@ namespace Base.Scene.Delineation
         {
             try
             {
-                TextAsset mytxtData = (TextAsset)Resources.Load(pathToList);
-                XmlSerializer xmlList = new XmlSerializer(typeof(XmlList));
+                TextAsset textAsset = (TextAsset)Resources.Load(pathToList);
+                XmlSerializer listSerializer = new XmlSerializer(typeof(XmlList));
                 XmlList list;
-                using (TextReader textReader = new StringReader(mytxtData.text))
+                using (TextReader textReader = new StringReader(textAsset.text))
                 {
-                    list = (XmlList)xmlList.Deserialize(textReader);
+                    list = (XmlList)listSerializer.Deserialize(textReader);
                 }
                 // A document with no attributes is treated as malformed even if the bundles
                 // themselves are present.
@@ -62,11 +62,11 @@ namespace Base.Scene.Delineation
         {
             try
             {
-                XmlSerializer xml_actions = new XmlSerializer(typeof(XmlActions));
-                TextAsset mytxtData = (TextAsset)Resources.Load(pathToXml + "/actions");
-                using (TextReader textReader = new StringReader(mytxtData.text))
+                XmlSerializer actionsSerializer = new XmlSerializer(typeof(XmlActions));
+                TextAsset textAsset = (TextAsset)Resources.Load(pathToXml + "/actions");
+                using (TextReader textReader = new StringReader(textAsset.text))
                 {
-                    xmlActions = (XmlActions)xml_actions.Deserialize(textReader);
+                    xmlActions = (XmlActions)actionsSerializer.Deserialize(textReader);
 
                 }
             }
@@ -76,11 +76,11 @@ namespace Base.Scene.Delineation
             }
 
             // dialogs
-            XmlSerializer xml_dialogs = new XmlSerializer(typeof(XmlDialogs));
-            TextAsset mytxtDataDialogs = (TextAsset)Resources.Load(pathToXml + "/dialogs");
-            using (TextReader textReader = new StringReader(mytxtDataDialogs.text))
+            XmlSerializer dialogsSerializer = new XmlSerializer(typeof(XmlDialogs));
+            TextAsset dialogsAsset = (TextAsset)Resources.Load(pathToXml + "/dialogs");
+            using (TextReader textReader = new StringReader(dialogsAsset.text))
             {
-                xmlDialogs = (XmlDialogs)xml_dialogs.Deserialize(textReader);
+                xmlDialogs = (XmlDialogs)dialogsSerializer.Deserialize(textReader);
             }
         }
 
@@ -126,21 +126,21 @@ namespace Base.Scene.Delineation
 
             obj.attributes.Add("Unlife");
 
-            XmlActions obj1 = xmlActions ?? new XmlActions();
+            XmlActions actionTable = xmlActions ?? new XmlActions();
 
            
 
             // Scenarios keyed by the object's own name win; attribute-based defaults are merged
             // only when no named entry yielded an action.
-            if (DataToActions(name, ref obj.scenarioString, obj1.scenarioString))
+            if (DataToActions(name, ref obj.scenarioString, actionTable.scenarioString))
             {
             }
             else
             {
-                DataToActions(obj.attributes, ref obj.scenarioString, obj1.defaultScenarios);
+                DataToActions(obj.attributes, ref obj.scenarioString, actionTable.defaultScenarios);
             }
 
-            DataToActions(name, ref obj.scenarioString, obj1.toObjectString);
+            DataToActions(name, ref obj.scenarioString, actionTable.toObjectString);
         }
 
         /// <summary>
@@ -161,18 +161,18 @@ namespace Base.Scene.Delineation
                     dst = new List<SceneObjectActionScenario>();
                 }
 
-                foreach (var item1 in item.scenario)
+                foreach (var line in item.scenario)
                 {
                     try
                     {
                         // Action names are parsed case-insensitively; an unknown name is logged
                         // and skipped and the rest of the entry is still added.
-                        dst.Add(new SceneObjectActionScenario { name = item1.item, action = (Action)Enum.Parse(typeof(Action), item1.action, true), scenario = item1.scenario });
+                        dst.Add(new SceneObjectActionScenario { name = line.item, action = (Action)Enum.Parse(typeof(Action), line.action, true), scenario = line.scenario });
                         ifNameIsfind = true;
                     }
                     catch (ArgumentException ex)
                     {
-                        Debug.LogErrorFormat("{0} {1} {2}", ex.Message, item1.action, name);
+                        Debug.LogErrorFormat("{0} {1} {2}", ex.Message, line.action, name);
                     }
                 }
             }
@@ -196,15 +196,15 @@ namespace Base.Scene.Delineation
                     dst = new List<SceneObjectActionScenario>();
                 }
 
-                foreach (var item1 in item.scenario)
+                foreach (var line in item.scenario)
                 {
                     try
                     {
-                        dst.Add(new SceneObjectActionScenario { action = (Action)Enum.Parse(typeof(Action), item1.action, true), scenario = item1.scenario });
+                        dst.Add(new SceneObjectActionScenario { action = (Action)Enum.Parse(typeof(Action), line.action, true), scenario = line.scenario });
                     }
                     catch (ArgumentException ex)
                     {
-                        Debug.LogErrorFormat("{0} {1}", ex.Message, item1.action);
+                        Debug.LogErrorFormat("{0} {1}", ex.Message, line.action);
                     }
                 }
             }
@@ -237,10 +237,10 @@ namespace Base.Scene.Delineation
                         scenario = scenario + " \r\n" + sc;
                     }
                 }
-                var ss = xmlActions.endScenario.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                var endLines = xmlActions.endScenario.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
-                var sss = ss.Where(x => x.StartsWith("[focus") || x.StartsWith("[wait") || x.StartsWith("[orientate"));
-                return scenario + "\r\n" + xmlActions.endScenario.Replace("\r\n", " ") + string.Join(",", sss.ToArray());
+                var keptLines = endLines.Where(x => x.StartsWith("[focus") || x.StartsWith("[wait") || x.StartsWith("[orientate"));
+                return scenario + "\r\n" + xmlActions.endScenario.Replace("\r\n", " ") + string.Join(",", keptLines.ToArray());
 
             }
             else
