@@ -277,7 +277,7 @@ public class AnimatedMULT : SceneObject {
 					// Objects with Sorted, or not already on "front", go to the "things" layer
 					// before the scene is re-sorted.
 					if(sorted != null || SpriteRenderer(go).sortingLayerName != "front") SpriteRenderer(go).sortingLayerName = "things";
-					Main.scene.ZOrderSort1();								//=============================================  ZORDER
+					Main.scene.ZOrderSort();								//=============================================  ZORDER
 				}
 				if(go != null) {
 					MULTObject mo = go.GetComponent<MULTObject>();

@@ -824,7 +824,7 @@ public class Scene : MonoBehaviour, SceneInterface
 
 
         // Sorting runs every frame, before object updates, and is skipped while paused.
-        ZOrderSort1();
+        ZOrderSort();
 
 
         foreach (GameObject go in this)
@@ -1283,7 +1283,7 @@ public class Scene : MonoBehaviour, SceneInterface
     /// Three passes over "Things": collect and layer objects, depth-sort "sorted" ones, then push z
     /// by layer and order.
     /// </summary>
-    public void ZOrderSort1()
+    public void ZOrderSort()
     {
         GameObject things = GameObject.Find("Things");
         List<ThingObject> thingsObj = new List<ThingObject>();

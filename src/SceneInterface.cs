@@ -112,7 +112,7 @@ public interface SceneInterface
 
     string GetLocationName();
 
-    void ZOrderSort1();
+    void ZOrderSort();
 
     int getZPos(int key);
 
