@@ -704,11 +704,11 @@ public class Scene : MonoBehaviour, SceneInterface
     /// <summary>
     /// Matches by the positive hash of the name, as scene ids are made throughout this class.
     /// </summary>
-    public ControllerObject GetController(int name)
+    public ControllerObject GetController(int objectId)
     {
         foreach (var ctrl in playerObjects)
         {
-            if (name == Utils.GetHashPositive(ctrl.name))
+            if (objectId == Utils.GetHashPositive(ctrl.name))
             {
                 return ctrl;
             }
@@ -1900,14 +1900,14 @@ public class Scene : MonoBehaviour, SceneInterface
     /// <summary>
     /// Hash-id version; it has no generated walk fallback.
     /// </summary>
-    public bool ExecuteScenario(Action currentAction, int objectName, string itemName)
+    public bool ExecuteScenario(Action currentAction, int objectId, string itemName)
     {
-        if (0 == objectName)
+        if (0 == objectId)
         {
             return false;
         }
 
-        SceneObjectActions objectActions = FindActions(objectName);
+        SceneObjectActions objectActions = FindActions(objectId);
         if (null == objectActions)
         {
             return false;
@@ -1940,21 +1940,21 @@ public class Scene : MonoBehaviour, SceneInterface
             }
         }
 
-        if (objectName == Utils.GetHashPositive("petka") && playScenario == null)
+        if (objectId == Utils.GetHashPositive("petka") && playScenario == null)
         {
             if (ExecuteScenario(currentAction, Utils.GetHashPositive("petkaGlobal"), itemName))
             {
                 return true;
             }
         }
-        if (objectName == Utils.GetHashPositive("vasly") && playScenario == null)
+        if (objectId == Utils.GetHashPositive("vasly") && playScenario == null)
         {
             if (ExecuteScenario(currentAction, Utils.GetHashPositive("vaslyGlobal"), itemName))
             {
                 return true;
             }
         }
-        if (objectName == Utils.GetHashPositive("anka") && playScenario == null)
+        if (objectId == Utils.GetHashPositive("anka") && playScenario == null)
         {
             if (ExecuteScenario(currentAction, Utils.GetHashPositive("ankaGlobal"), itemName))
             {

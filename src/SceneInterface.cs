@@ -77,7 +77,7 @@ public interface SceneInterface
     /// </summary>
     ControllerObject GetController(string name);
 
-    ControllerObject GetController(int name);
+    ControllerObject GetController(int objectId);
 
     /// <summary>
     /// Активировать скрипт
@@ -100,7 +100,7 @@ public interface SceneInterface
 
     string ExecuteScenarioStr(Action currentAction, string objectName, string itemName);
 
-    bool ExecuteScenario(Action currentAction, int objectName, string itemName);
+    bool ExecuteScenario(Action currentAction, int objectId, string itemName);
 
     /// <summary>
     /// Because the list is passed by ref, the implementation may replace the caller's list as well
