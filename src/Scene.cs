@@ -271,16 +271,16 @@ public class Scene : MonoBehaviour, SceneInterface
 
                 vertices[verticesCounter] = outer - normal * shapeWidth * 0.5f;
                 vertices[verticesCounter + 1] = outer + normal * shapeWidth * 0.5f;
-                var vector3_1 = new Vector3(vertices[verticesCounter].x, vertices[verticesCounter].y, 0f);
-                var vector3_2 = new Vector3(vertices[verticesCounter + 1].x, vertices[verticesCounter + 1].y, 0f);
+                var leftPoint = new Vector3(vertices[verticesCounter].x, vertices[verticesCounter].y, 0f);
+                var rightPoint = new Vector3(vertices[verticesCounter + 1].x, vertices[verticesCounter + 1].y, 0f);
                 // Points are built in the object's local space and moved to world space; z is set
                 // to 0.
-                vector3_1 = sceneObject.transform.TransformPoint(vector3_1);
-                vector3_2 = sceneObject.transform.TransformPoint(vector3_2);
-                vertices[verticesCounter].x = vector3_1.x;
-                vertices[verticesCounter].y = vector3_1.y;
-                vertices[verticesCounter + 1].x = vector3_2.x;
-                vertices[verticesCounter + 1].y = vector3_2.y;
+                leftPoint = sceneObject.transform.TransformPoint(leftPoint);
+                rightPoint = sceneObject.transform.TransformPoint(rightPoint);
+                vertices[verticesCounter].x = leftPoint.x;
+                vertices[verticesCounter].y = leftPoint.y;
+                vertices[verticesCounter + 1].x = rightPoint.x;
+                vertices[verticesCounter + 1].y = rightPoint.y;
 
                 verticesCounter += 2;
             }
@@ -451,12 +451,12 @@ public class Scene : MonoBehaviour, SceneInterface
     /// </summary>
     public void ChangeCursor(int idObject, int idCursor)
     {
-        SceneObject i = FindSceneObject(idObject);
-        i.cursorIndex = idCursor;
-        HintIcon go = i.GetComponent<HintIcon>();
-        if (go != null)
+        SceneObject sceneObject = FindSceneObject(idObject);
+        sceneObject.cursorIndex = idCursor;
+        HintIcon hintIcon = sceneObject.GetComponent<HintIcon>();
+        if (hintIcon != null)
         {
-            go.EnableGo();
+            hintIcon.EnableGo();
         }
     }
 
@@ -724,10 +724,10 @@ public class Scene : MonoBehaviour, SceneInterface
     {
         SetActiveController(activeControllerName);
 
-        bool a = activeController == null && activeControllerName == "vasly" ||
+        bool fallbackHeroMissing = activeController == null && activeControllerName == "vasly" ||
         activeController == null && activeControllerName == "petka";
 
-        if (a == false)
+        if (fallbackHeroMissing == false)
         {
             if (activeController != null && activeController.name == activeControllerName && null == activeController && playerObjects != null)
             {
@@ -1370,8 +1370,8 @@ public class Scene : MonoBehaviour, SceneInterface
             }
             // Order grows with distance of the object's bottom y from y = 3: bottom y of 1 gives
             // 200.
-            int value30 = System.Convert.ToInt32(Vector2.Distance(new Vector2(0, so.GetBottomPos().y), anchor) * 100);
-            so.SetZ(value30);
+            int order = System.Convert.ToInt32(Vector2.Distance(new Vector2(0, so.GetBottomPos().y), anchor) * 100);
+            so.SetZ(order);
         }
 
         for (int i = 0; i < things.transform.childCount; ++i)
