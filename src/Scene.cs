@@ -598,7 +598,7 @@ public class Scene : MonoBehaviour, SceneInterface
         ControllerObject controller = FindController(objectId);
         if (null != controller)
         {
-            ((SceneObject)controller).PlayAnimation(idAnimation);
+            controller.PlayAnimation(idAnimation);
         }
     }
 

@@ -226,8 +226,8 @@ public class SceneMap : MonoBehaviour
             for (int i = 1; i < CountHeight; i++)
             {
                 DrawLine(
-                    new Vector2(bottomLeft.x, bottomLeft.y + (float)sizeItemH * i),
-                    new Vector2(bottomRight.x, bottomRight.y + (float)sizeItemH * i), Color.white);
+                    new Vector2(bottomLeft.x, bottomLeft.y + sizeItemH * i),
+                    new Vector2(bottomRight.x, bottomRight.y + sizeItemH * i), Color.white);
             }
             for (int i = 1; i < CountWidth; i++)
             {
