@@ -144,10 +144,10 @@ public class SceneMap : MonoBehaviour
             {
 
                 // расчет вершин прямоугольника ячейки
-                Vector2 pointLeftButton = new Vector2(bottomLeft.x + sizeItemW * iW, bottomLeft.y + sizeItemH * iH);
+                Vector2 pointLeftBottom = new Vector2(bottomLeft.x + sizeItemW * iW, bottomLeft.y + sizeItemH * iH);
                 Vector2 pointRightTop = new Vector2(bottomLeft.x + sizeItemW * (iW + 1), bottomLeft.y + sizeItemH * (iH + 1));
                 Vector2 pointLeftTop = new Vector2(bottomLeft.x + sizeItemW * iW, bottomLeft.y + sizeItemH * (iH + 1));
-                Vector2 pointRightButton = new Vector2(bottomLeft.x + sizeItemW * (iW + 1), bottomLeft.y + sizeItemH * iH);
+                Vector2 pointRightBottom = new Vector2(bottomLeft.x + sizeItemW * (iW + 1), bottomLeft.y + sizeItemH * iH);
 
                 // состояние cell - занято
                 List<PolygonCollider2D> lZones = Main.scene.GetZoneColliders();
@@ -157,8 +157,8 @@ public class SceneMap : MonoBehaviour
                     {
                         //проверим пересекается ли ячейка с каким-либо объектом
                         //также в каждых точках ячейки проверяем принадлежность объекту
-                        if (lZones[id].OverlapPoint(pointLeftButton) || lZones[id].OverlapPoint(pointRightTop)
-                            || lZones[id].OverlapPoint(pointLeftTop) || lZones[id].OverlapPoint(pointRightButton))
+                        if (lZones[id].OverlapPoint(pointLeftBottom) || lZones[id].OverlapPoint(pointRightTop)
+                            || lZones[id].OverlapPoint(pointLeftTop) || lZones[id].OverlapPoint(pointRightBottom))
                         //если пересекается то помечает ячейку как занятую
                         {
                             mapGrid[iW, iH] = cell.FULL;
@@ -167,8 +167,8 @@ public class SceneMap : MonoBehaviour
                 }
 
                 //Проверка что cell не за border backGround. 
-                if (!areaPolygonCollider.OverlapPoint(pointLeftButton) || !areaPolygonCollider.OverlapPoint(pointRightTop)
-                            || !areaPolygonCollider.OverlapPoint(pointLeftTop) || !areaPolygonCollider.OverlapPoint(pointRightButton))
+                if (!areaPolygonCollider.OverlapPoint(pointLeftBottom) || !areaPolygonCollider.OverlapPoint(pointRightTop)
+                            || !areaPolygonCollider.OverlapPoint(pointLeftTop) || !areaPolygonCollider.OverlapPoint(pointRightBottom))
                 {
                     mapGrid[iW, iH] = cell.FULL;
                 }
@@ -245,10 +245,10 @@ public class SceneMap : MonoBehaviour
                         new Vector3(bottomLeft.x + sizeItemW * iW, bottomLeft.y + sizeItemH * iH, 10), Color.red);
                     
                     //отрисовка крестов на ячейках, пересекающий колайдер
-                    Vector2 pointLeftButton = new Vector2(bottomLeft.x + sizeItemW * iW, bottomLeft.y + sizeItemH * iH);
+                    Vector2 pointLeftBottom = new Vector2(bottomLeft.x + sizeItemW * iW, bottomLeft.y + sizeItemH * iH);
                     Vector2 pointRightTop = new Vector2(bottomLeft.x + sizeItemW * (iW + 1), bottomLeft.y + sizeItemH * (iH + 1));
                     Vector2 pointLeftTop = new Vector2(bottomLeft.x + sizeItemW * iW, bottomLeft.y + sizeItemH * (iH + 1));
-                    Vector2 pointRightButton = new Vector2(bottomLeft.x + sizeItemW * (iW + 1), bottomLeft.y + sizeItemH * iH);
+                    Vector2 pointRightBottom = new Vector2(bottomLeft.x + sizeItemW * (iW + 1), bottomLeft.y + sizeItemH * iH);
 
                     //Цикл пересечения сцены и колайдера
                     List<PolygonCollider2D> lZones = Main.scene.GetZoneColliders();
@@ -256,16 +256,16 @@ public class SceneMap : MonoBehaviour
                     {
                         for (int id = 0; id < lZones.Count; id++)
                         {
-                            if (lZones[id].OverlapPoint(pointLeftButton) || lZones[id].OverlapPoint(pointRightTop)
-                                || lZones[id].OverlapPoint(pointLeftTop) || lZones[id].OverlapPoint(pointRightButton))
+                            if (lZones[id].OverlapPoint(pointLeftBottom) || lZones[id].OverlapPoint(pointRightTop)
+                                || lZones[id].OverlapPoint(pointLeftTop) || lZones[id].OverlapPoint(pointRightBottom))
                             {
                                 SetItem(iW, iH, Color.red);
                             }
                         }
                     }
 
-                    if (!areaPolygonCollider.OverlapPoint(pointLeftButton) || !areaPolygonCollider.OverlapPoint(pointRightTop)
-                            || !areaPolygonCollider.OverlapPoint(pointLeftTop) || !areaPolygonCollider.OverlapPoint(pointRightButton))
+                    if (!areaPolygonCollider.OverlapPoint(pointLeftBottom) || !areaPolygonCollider.OverlapPoint(pointRightTop)
+                            || !areaPolygonCollider.OverlapPoint(pointLeftTop) || !areaPolygonCollider.OverlapPoint(pointRightBottom))
                     {
                         SetItem(iW, iH, Color.red);
                     }
