@@ -57,7 +57,7 @@ public abstract class SceneObject : MonoBehaviour
     }
 
     private bool fGen = false;
-    Mesh filter;
+    Mesh spriteMesh;
     
     public virtual void OnEnterM() {}
     public virtual void OnExitM() {}
@@ -212,11 +212,11 @@ public abstract class SceneObject : MonoBehaviour
             return;
         }
             
-        if (null != filter)
+        if (null != spriteMesh)
         {
-            Destroy(filter);
+            Destroy(spriteMesh);
         }
-        filter = SpriteToMesh(sp.sprite);
+        spriteMesh = SpriteToMesh(sp.sprite);
         
         CreatePolygon2DColliderPoints();
     }
@@ -266,7 +266,7 @@ public abstract class SceneObject : MonoBehaviour
     
     private Dictionary<Edge2D, int> BuildEdgesFromMesh()
     {
-        Mesh mesh = filter;
+        Mesh mesh = spriteMesh;
         if (mesh == null)
         {
             return null;
@@ -379,7 +379,7 @@ public abstract class SceneObject : MonoBehaviour
             }
         }
 
-        List<Vector2[]> listColliderSet2 = new List<Vector2[]>();
+        List<Vector2[]> colliderPaths = new List<Vector2[]>();
         
         foreach (List<Edge2D> p in paths)
         {
@@ -391,10 +391,10 @@ public abstract class SceneObject : MonoBehaviour
                 coordinates.Add(e.a);
             }
             
-            listColliderSet2.Add(CoordinatesCleaned(coordinates));
+            colliderPaths.Add(CoordinatesCleaned(coordinates));
         }
 
-        return listColliderSet2;
+        return colliderPaths;
     }
 
     private static bool CoordinatesFormLine(Vector2 a, Vector2 b, Vector2 c)
