@@ -41,9 +41,9 @@ public class MainCamera : MonoBehaviour
 			widthLeft = new Vector3(-Main.scene.GetWidthBackground(), 0, 0);
 			
 		} else {
-			Vector2 tmp = Main.scene.GetCameraZone(id-1);
-			widthLeft = new Vector3(tmp.x, 0, 0);
-			widthRight = new Vector3(tmp.y, 0, 0);
+			Vector2 zone = Main.scene.GetCameraZone(id-1);
+			widthLeft = new Vector3(zone.x, 0, 0);
+			widthRight = new Vector3(zone.y, 0, 0);
 			if (inNow) {
 				posTo.x = widthLeft.x / 2;
 				pos = posTo;
