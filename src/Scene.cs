@@ -565,8 +565,7 @@ public class Scene : MonoBehaviour, SceneInterface
         {
             return 0;
         }
-        var v = new Vector2(x, y);
-        return controller.MoveTo(v);
+        return controller.MoveTo(new Vector2(x, y));
     }
 
     public void SetPos(int objectId, float x, float y)

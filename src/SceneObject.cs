@@ -115,8 +115,7 @@ public abstract class SceneObject : MonoBehaviour
         if (locator != null)
             return locator.position;
 
-        Vector2 v = transform.position;
-        return v;
+        return transform.position;
     }
 
     public virtual float PlayAnimation(int idAnimation) => 0;
@@ -259,8 +258,7 @@ public abstract class SceneObject : MonoBehaviour
         pol.pathCount = paths.Count;
         for (int i = 0; i < paths.Count; i++) 
         {
-            Vector2[] coordinates = paths[i];
-            pol.SetPath(i, coordinates);
+            pol.SetPath(i, paths[i]);
         }
     }
     
@@ -311,10 +309,9 @@ public abstract class SceneObject : MonoBehaviour
         List<Edge2D> outerEdges = new List<Edge2D>();
         foreach (Edge2D ke in allEdges.Keys)
         {
-            int kev = allEdges[ke];
             // A count of 1 means only one triangle uses the edge, so it is on the outline.
             // Interior edges are shared by two triangles.
-            if (kev == 1)
+            if (allEdges[ke] == 1)
             {
                 outerEdges.Add(ke);
             }
