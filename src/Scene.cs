@@ -48,7 +48,7 @@ public class Scene : MonoBehaviour, SceneInterface
     [SerializeField]
     public List<BoxCollider2D> CameraZones;
     private Dialogs dialogs;
-    private int DialogName;
+    private int dialogId;
     private bool displayDialog;
     private int InventoryID;
 
@@ -615,10 +615,10 @@ public class Scene : MonoBehaviour, SceneInterface
     /// </summary>
     public void RunDialog(int idDialog)
     {
-        DialogName = idDialog;
-        if (dialogs.PlayDialog(DialogName))
+        dialogId = idDialog;
+        if (dialogs.PlayDialog(dialogId))
         {
-            List<string> itemDialogs = dialogs.GetItemsDialog(DialogName);
+            List<string> itemDialogs = dialogs.GetItemsDialog(dialogId);
             if (itemDialogs.Count == 0)
             {
                 return;
@@ -634,7 +634,7 @@ public class Scene : MonoBehaviour, SceneInterface
     /// </summary>
     public void OnUserClicksDialog(int line)
     {
-        string scenario = dialogs.PlayItemDialog(DialogName, line);
+        string scenario = dialogs.PlayItemDialog(dialogId, line);
         displayDialog = false;
         PlayScenario(scenario);
     }
@@ -850,7 +850,7 @@ public class Scene : MonoBehaviour, SceneInterface
             return;
         }
 
-        List<string> itemDialogs = dialogs.GetItemsDialog(DialogName);
+        List<string> itemDialogs = dialogs.GetItemsDialog(dialogId);
         if (itemDialogs.Count == 0)
         {
             return;
